@@ -1,0 +1,8 @@
+namespace Alvono.Obretix.Mail
+{
+	public enum EncodingType
+	{
+		QuotedPrintable = 0,
+		Base64 = 1,
+	}
+}

@@ -1,0 +1,79 @@
+using Microsoft.Win32;
+using Alvono.Obretix.Utility;
+
+namespace Alvono.Obretix
+{
+     /// <summary>
+     /// MailBoxSetup class encapsulates access to a <see cref="MailBox"/> object,
+     /// providing means to load the object from the system registry and save it back there.
+     /// </summary>
+    public class MailBoxSetup
+    {
+        public const string DisabledValue = "Disabled";
+        public const string LoginValue = "Login";
+        public const string ForwardToValue = "ForwardTo";
+        public const string NameValue = "Name";
+        public const string PasswordValue = "Password";
+        public const string PortValue = "Port";
+        public const string UseSslValue = "UseSsl";
+        public const string ServerValue = "Server";
+        public const string UndeliverablesToValue = "UndeliverablesTo";
+        public const string DoNotClean = "DoNotClean";
+
+        public static MailBox Load(System.Guid Id, RegistryKey Registry, RegistryKey RegistrySMTP)
+        {
+            if (Registry != null && RegistrySMTP != null)
+            {
+                MailBox account = new MailBox(Id);
+                account.Disabled = SafeRegistry.ReadBool(Registry, DisabledValue, false);
+                account.Login = Encryption.DecryptHex(SafeRegistry.ReadString(Registry, LoginValue, ""));
+                account.Name = SafeRegistry.ReadString(Registry, NameValue, "");
+                account.Password = Encryption.DecryptHex(SafeRegistry.ReadString(Registry, PasswordValue, ""));
+                account.Port = SafeRegistry.ReadInt(Registry, PortValue, 110);
+                account.Host = SafeRegistry.ReadString(Registry, ServerValue, "");
+                account.LeaveMessages = SafeRegistry.ReadBool(Registry, DoNotClean, false);
+                account.UseSsl = SafeRegistry.ReadBool(Registry, UseSslValue, false);
+                string id = SafeRegistry.ReadString(Registry, ForwardToValue, "");
+                if (id != "")
+                {
+                    MailAccount dest = MailAccountSetup.Load(new System.Guid(id), RegistrySMTP.OpenSubKey(id, false));
+                    if (dest.IsDynamic)
+                    {
+                        string undelivId = SafeRegistry.ReadString(Registry, UndeliverablesToValue, "");
+                        if (undelivId != "")
+                        {
+                            MailAccount undeliverableDest = MailAccountSetup.Load(new System.Guid(undelivId), RegistrySMTP.OpenSubKey(undelivId, false));
+                            account.Router = new TemplateRouter(dest, undeliverableDest);
+                        }
+                        else
+                            account.Router = new TemplateRouter(dest);
+                    }
+                    else
+                        account.Router = new MailBoxRouter(dest);
+                }
+                return account;
+            }
+            return null;
+        }
+
+        public static void Save(MailBox mailbox, RegistryKey registryPop3, RegistryKey registrySmtp)
+        {
+            RegistryKey registry = registryPop3.CreateSubKey(mailbox.Id.ToString("B"));
+            registry.SetValue(DisabledValue, (mailbox.Disabled ? 1 : 0));
+            registry.SetValue(LoginValue, Encryption.EncryptHex(mailbox.Login));
+            registry.SetValue(NameValue, mailbox.Name);
+            registry.SetValue(PasswordValue, Encryption.EncryptHex(mailbox.Password));
+            registry.SetValue(PortValue, mailbox.Port);
+            registry.SetValue(ServerValue, mailbox.Host);
+            registry.SetValue(ForwardToValue, mailbox.Router.Id);
+            registry.SetValue(DoNotClean, mailbox.LeaveMessages);
+            registry.SetValue(UseSslValue, mailbox.UseSsl);
+            if (mailbox.Router is TemplateRouter && ((TemplateRouter)mailbox.Router).Undeliverable != null)
+                registry.SetValue(UndeliverablesToValue, ((TemplateRouter)mailbox.Router).Undeliverable.Id.ToString("B"));
+            registry.Close();
+
+            // Save destinations
+            mailbox.Router.Save(registrySmtp);
+        }
+    }
+}
