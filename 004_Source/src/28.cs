@@ -73,7 +73,7 @@ namespace Alvono.Net
 			this.hostName = hostName;
 			this.port = port;
 			this.commandDelay = commandDelay;
-			this.encoding = Encoding.Default;
+			this.encoding = Encoding.GetEncoding("iso-8859-1");
 			this.useSsl = useSsl;
 			Trace.WriteLine(string.Format("{0}: Using {1} encoding", this, this.encoding.EncodingName));
 		}
@@ -129,7 +129,9 @@ namespace Alvono.Net
 
 		protected StreamWriter CreateWriter()
 		{
-			return new StreamWriter(this.Stream, this.encoding, this.ReceiveBufferSize);
+			StreamWriter writer = new StreamWriter(this.Stream, this.encoding, this.ReceiveBufferSize);
+			writer.NewLine = "\r\n";
+			return writer;
 		}
 
 		protected void Execute(ICommand command)

@@ -4,6 +4,8 @@ namespace Alvono.Obretix.SystemServiceApplication
 {
     public partial class SystemService : ServiceBase
     {
+        private Alvono.Obretix.Service service;
+
         public SystemService()
         {
             this.ServiceName = "ObretixSvc";

@@ -81,7 +81,7 @@ namespace Alvono.Obretix
 
         private static string RegistryPath(Guid mailboxId)
         {
-            return Setup.RegistryPrefix + "\\Records\\" + XmlConvert.ToString(mailboxId);
+            return Setup.ObretixKey + "\\Records\\" + XmlConvert.ToString(mailboxId);
         }
 
         /// <summary>

@@ -92,7 +92,10 @@ namespace Alvono.Obretix
                     timer.Change(TimeSpan.Zero, this.interval);
             }
             else
+            {
+                this.stopRequested = true;
                 this.ReportUnlicensed();
+            }
         }
 
         /// <summary>

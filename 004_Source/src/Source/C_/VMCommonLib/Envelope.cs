@@ -56,7 +56,7 @@ namespace Alvono.Obretix.Mail {
 				destination = display;
 			for (int index = 0; index < text.Length; index ++) {
 				char ch = text[index];
-				if (ch == '"') {
+				if (ch == '\\') {
 					validQuote = false;
 					if (inQuote) {
 						if (destination != null)

@@ -1,0 +1,42 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using Alvono.Obretix.Mail;
+using Xunit;
+
+namespace Obretix.Tests
+{
+    public class AddressTests
+    {
+        [Fact]
+        public void Address_ReadsQuotedDisplayNamesAndBareAddresses()
+        {
+            var quoted = new Address("\"Roe, Jane <boss>\" <jane@example.com>");
+            Assert.Equal("Roe, Jane <boss>", quoted.Display);
+            Assert.Equal("jane@example.com", quoted.Value);
+            Assert.Equal("example.com", quoted.Domain);
+            var bare = new Address(" bob@example.org ");
+            Assert.Equal("", bare.Display);
+            Assert.Equal("bob@example.org", bare.Value);
+        }
+
+        [Fact]
+        public void AddressList_SplitsOutsideQuotesAndOpensGroups()
+        {
+            var list = new AddressList("\"Roe, Jane\" <jane@example.com>, Team: ann@corp.example, bob@corp.example;");
+            Assert.Equal(new[] { "jane@example.com", "ann@corp.example", "bob@corp.example" },
+                ((IAddress)list).GetRecipients().Cast<Address>().Select(address => address.Value));
+            Assert.Equal("Roe, Jane", list.First().Display);
+        }
+
+        [Fact]
+        public void Header_CollectsRecipientsOfToCcAndFoldedLines()
+        {
+            var text = "Message-ID: <1@x>\r\nTo: ann@corp.example,\r\n\tbob@corp.example\r\nCc: carl@other.example\r\nX-Rcpt-To: dan@corp.example\r\n\r\nTo: not@header.example\r\n";
+            var header = new Header("uid", new MemoryStream(Encoding.ASCII.GetBytes(text)));
+            Assert.Equal("<1@x>", header.MessageId);
+            Assert.Equal(new[] { "ann@corp.example", "bob@corp.example", "dan@corp.example", "carl@other.example" },
+                header.GetRecipients().Cast<Address>().Select(address => address.Value));
+        }
+    }
+}
