@@ -27,7 +27,13 @@ namespace Alvono.Obretix
         /// </summary>
         public void Refresh()
         {
-            this.controller.Refresh();
+            try
+            {
+                this.controller.Refresh();
+            }
+            catch
+            {
+            }
         }
 
         #region Capabilities

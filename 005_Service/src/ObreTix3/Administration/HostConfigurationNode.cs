@@ -44,7 +44,7 @@ namespace Alvono.Obretix.AdministrationApplication
 			this.parent      = parent;
 			this.hostName    = hostName;
 			this.controller  = new HostController(hostName);
-			this.setup       = new Setup(hostName.Name);
+			this.setup       = hostName.IsLocal ? new Setup() : new Setup(hostName.Name);
 			this.details     = new ArrayList();
 			this.mailboxes   = new ArrayList();
 			this.tasks       = new ArrayList();
