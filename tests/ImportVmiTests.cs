@@ -9,43 +9,20 @@ using Xunit;
 
 namespace Obretix.Tests
 {
-    public class RecordingInstaller : ILicenseInstaller
-    {
-        public static string LastFile;
-
-        public void InstallLicenseKey(string fileName)
-        {
-            LastFile = fileName;
-        }
-    }
-
     public class ImportVmiTests
     {
-        private readonly string keyName = @"Software\Alvono Software\VMI\" + XmlConvert.ToString(ProductLicense.ProductId);
+        internal static readonly string KeyName = @"Software\Alvono Software\VMI\" + XmlConvert.ToString(ProductLicense.ProductId);
 
         public ImportVmiTests()
         {
             TestHost.Init();
-            Registry.LocalMachine.DeleteSubKeyTree(this.keyName, false);
+            Registry.LocalMachine.DeleteSubKeyTree(KeyName, false);
         }
 
-        private static void ImportVmi(string fileName)
+        internal static void ImportVmi(string fileName)
         {
             Assembly.Load("ImportVMI").GetType("Alvono.Licensing.ImportVMI.Application")
                 .GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { fileName } });
-        }
-
-        [Fact]
-        public void ImportVmi_HandsTheKeyFileToTheRegisteredInstaller()
-        {
-            string fileName = TestHost.WriteInvalidKey(ProductLicense.ProductId, "Jane Roe");
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(this.keyName))
-            {
-                key.SetValue("AssemblyLocation", typeof(RecordingInstaller).Assembly.Location);
-                key.SetValue("ClassName", typeof(RecordingInstaller).FullName);
-            }
-            ImportVmi(fileName);
-            Assert.Equal(fileName, RecordingInstaller.LastFile);
         }
 
         [Fact]

@@ -14,36 +14,45 @@ namespace Obretix.Tests
         public static void Run(Action call, params Action<Form>[] steps)
         {
             var handled = new List<Form>();
+            foreach (Form open in Application.OpenForms)
+                handled.Add(open);
             Exception failure = null;
             var watcher = new Thread(() =>
             {
-                try
+                foreach (Action<Form> step in steps)
                 {
-                    foreach (Action<Form> step in steps)
+                    Form form = null;
+                    for (DateTime end = DateTime.Now.AddSeconds(20); form == null && failure == null && DateTime.Now < end; Thread.Sleep(50))
                     {
-                        Form form = null;
-                        for (DateTime end = DateTime.Now.AddSeconds(20); form == null && DateTime.Now < end; Thread.Sleep(50))
+                        try
                         {
-                            try
-                            {
-                                foreach (Form open in Application.OpenForms)
-                                    if (open.Visible && !handled.Contains(open))
-                                        form = open;
-                            }
-                            catch (InvalidOperationException)
-                            {
-                            }
+                            foreach (Form open in Application.OpenForms)
+                                if (open.Visible && !handled.Contains(open))
+                                    form = open;
                         }
-                        if (form == null)
-                            throw new TimeoutException("No form opened for step " + (handled.Count + 1));
-                        handled.Add(form);
-                        Thread.Sleep(100);
-                        form.Invoke(new Action(() => step(form)));
+                        catch (InvalidOperationException)
+                        {
+                        }
                     }
-                }
-                catch (Exception error)
-                {
-                    failure = error;
+                    if (form == null)
+                    {
+                        failure = failure ?? new TimeoutException("No form opened for step " + (handled.Count + 1));
+                        return;
+                    }
+                    handled.Add(form);
+                    Thread.Sleep(100);
+                    form.BeginInvoke(new Action(() =>
+                    {
+                        try
+                        {
+                            step(form);
+                        }
+                        catch (Exception error)
+                        {
+                            failure = failure ?? error;
+                            form.Close();
+                        }
+                    }));
                 }
             }) { IsBackground = true };
             watcher.Start();
@@ -51,6 +60,24 @@ namespace Obretix.Tests
             watcher.Join(TimeSpan.FromSeconds(30));
             if (failure != null)
                 throw new Exception("A step failed: " + failure.Message, failure);
+        }
+
+        /// <summary>A private field of a form or control.</summary>
+        public static T Get<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        /// <summary>Clicks a button of a form or control.</summary>
+        public static void Click(object owner, string button)
+        {
+            Get<Button>(owner, button).PerformClick();
         }
 
         /// <summary>The text of a message box.</summary>
