@@ -108,10 +108,10 @@ namespace Obretix.Tests
                         dialog.DialogResult = DialogResult.OK;
                     },
                     Ui.Answer("Can not connect to computer 'mailhost'.", DialogResult.OK));
-                Assert.Equal(1, root.Nodes.Count);
+                Assert.Single(root.Nodes);
 
                 Task(form, root.Nodes[0], "&Disconnect").PerformClick();
-                Assert.Equal(0, root.Nodes.Count);
+                Assert.Empty(root.Nodes);
             }
         }
 

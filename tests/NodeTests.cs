@@ -44,7 +44,7 @@ namespace Obretix.Tests
 
                 Ui.Run(() => GuiTests.Task(form, node, "&Delete").PerformClick(),
                     Ui.Answer("Are you sure you want to remove mailbox Renamed from configuration of host .?", DialogResult.Yes));
-                Assert.Equal(0, host.Nodes.Count);
+                Assert.Empty(host.Nodes);
                 Assert.Empty(new Setup().MailBoxes);
             }
         }

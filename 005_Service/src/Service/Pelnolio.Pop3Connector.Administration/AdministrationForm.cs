@@ -26,7 +26,7 @@ namespace Alvono.Obretix.AdministrationApplication
 			this.tree.LabelEdit = true;
 			this.tree.ContextMenuStrip = this.taskMenu;
 			this.tree.AfterSelect += new TreeViewEventHandler(this.tree_AfterSelect);
-			this.tree.NodeMouseClick += new TreeNodeMouseClickEventHandler(this.tree_NodeMouseClick);
+			this.tree.MouseDown += new MouseEventHandler(this.tree_MouseDown);
 			this.tree.BeforeLabelEdit += new NodeLabelEditEventHandler(this.tree_BeforeLabelEdit);
 			this.tree.AfterLabelEdit += new NodeLabelEditEventHandler(this.tree_AfterLabelEdit);
 			this.taskMenu.Opening += new System.ComponentModel.CancelEventHandler(this.taskMenu_Opening);
@@ -116,10 +116,10 @@ namespace Alvono.Obretix.AdministrationApplication
 			this.ShowDetails();
 		}
 
-		private void tree_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
+		private void tree_MouseDown(object sender, MouseEventArgs e)
 		{
-			if (e.Button == MouseButtons.Right)
-				this.tree.SelectedNode = e.Node;
+			if (e.Button == MouseButtons.Right && this.tree.GetNodeAt(e.Location) != null)
+				this.tree.SelectedNode = this.tree.GetNodeAt(e.Location);
 		}
 
 		private void tree_BeforeLabelEdit(object sender, NodeLabelEditEventArgs e)
