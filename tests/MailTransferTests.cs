@@ -12,6 +12,7 @@ namespace Obretix.Tests
         public MailTransferTests()
         {
             TestHost.Init();
+            Activity.Disabled = false;
         }
 
         private static MailBox NewMailBox(int port, IMailRouter router)
