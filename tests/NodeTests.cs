@@ -107,41 +107,48 @@ namespace Obretix.Tests
             string keyFolder = Path.Combine("Alvono Software", "PID"), keyFile = Path.Combine(keyFolder, ProductLicense.ProductId.ToString("B") + ".vmi");
             Directory.CreateDirectory(keyFolder);
             File.Copy(TestHost.WriteInvalidKey(ProductLicense.ProductId, "Jane Roe"), keyFile, true);
-            using (AdministrationForm form = GuiTests.OpenMainWindow())
+            try
             {
-                Ui.Run(() => GuiTests.Task(form, GuiTests.HostNode(form), "&Properties").PerformClick(), dialog =>
+                using (AdministrationForm form = GuiTests.OpenMainWindow())
                 {
-                    Assert.Equal("Mail Transfer Host: My Computer", dialog.Text);
-                    Assert.False(Ui.Get<Button>(dialog, "startButton").Enabled || Ui.Get<Button>(dialog, "stopButton").Enabled || Ui.Get<Button>(dialog, "restartButton").Enabled);
-                    Ui.Get<NumericUpDown>(dialog, "transferInterval").Value = 9;
-                    Ui.Get<NumericUpDown>(dialog, "sessionTimeout").Value = 3;
-                    Ui.Get<CheckBox>(dialog, "skipInformationEventsCheckbox").Checked = true;
-                    Ui.Get<CheckBox>(dialog, "disableConcurrentConnectionsCheckbox").Checked = true;
-                    Ui.Get<CheckBox>(dialog, "disableServiceMonitoringCheckbox").Checked = true;
-                    Ui.Click(dialog, "applyButton");
+                    Ui.Run(() => GuiTests.Task(form, GuiTests.HostNode(form), "&Properties").PerformClick(), dialog =>
+                    {
+                        Assert.Equal("Mail Transfer Host: My Computer", dialog.Text);
+                        Assert.False(Ui.Get<Button>(dialog, "startButton").Enabled || Ui.Get<Button>(dialog, "stopButton").Enabled || Ui.Get<Button>(dialog, "restartButton").Enabled);
+                        Ui.Get<NumericUpDown>(dialog, "transferInterval").Value = 9;
+                        Ui.Get<NumericUpDown>(dialog, "sessionTimeout").Value = 3;
+                        Ui.Get<CheckBox>(dialog, "skipInformationEventsCheckbox").Checked = true;
+                        Ui.Get<CheckBox>(dialog, "disableConcurrentConnectionsCheckbox").Checked = true;
+                        Ui.Get<CheckBox>(dialog, "disableServiceMonitoringCheckbox").Checked = true;
+                        Ui.Click(dialog, "applyButton");
 
-                    Ui.Get<TabControl>(dialog, "pages").SelectedIndex = 1;
-                    ListView events = Ui.Get<ListView>(dialog, "eventList");
-                    Assert.Equal("Host dialog test entry", events.Items[0].SubItems[1].Text);
-                    Assert.Equal(1, events.Items[0].ImageIndex);
-                    EventLog.WriteEntry(Service.ApplicationCode, "Newer entry", EventLogEntryType.Error);
-                    Ui.Click(dialog, "refreshButton");
-                    events.Items[0].Selected = true;
-                    Assert.Equal("Newer entry", Ui.Get<TextBox>(dialog, "eventDetails").Text);
-                    Assert.True(Ui.Get<Button>(dialog, "copyButton").Enabled);
+                        Ui.Get<TabControl>(dialog, "pages").SelectedIndex = 1;
+                        ListView events = Ui.Get<ListView>(dialog, "eventList");
+                        Assert.Equal("Host dialog test entry", events.Items[0].SubItems[1].Text);
+                        Assert.Equal(1, events.Items[0].ImageIndex);
+                        EventLog.WriteEntry(Service.ApplicationCode, "Newer entry", EventLogEntryType.Error);
+                        Ui.Click(dialog, "refreshButton");
+                        events.Items[0].Selected = true;
+                        Assert.Equal("Newer entry", Ui.Get<TextBox>(dialog, "eventDetails").Text);
+                        Assert.True(Ui.Get<Button>(dialog, "copyButton").Enabled);
 
-                    Ui.Get<TabControl>(dialog, "pages").SelectedIndex = 2;
-                    Assert.Equal("NOT LICENSED", Ui.Get<TextBox>(dialog, "licenseValid").Text);
-                    Ui.Click(dialog, "removeLicenseButton");
-                    Assert.False(File.Exists(keyFile));
-                    Assert.False(Ui.Get<Button>(dialog, "removeLicenseButton").Enabled);
-                    Ui.Click(dialog, "enterLicenseButton");
-                    Ui.Click(dialog, "okButton");
-                }, wizard =>
-                {
-                    Assert.IsType<LicenseWizard>(wizard);
-                    wizard.DialogResult = DialogResult.Cancel;
-                });
+                        Ui.Get<TabControl>(dialog, "pages").SelectedIndex = 2;
+                        Assert.Equal("NOT LICENSED", Ui.Get<TextBox>(dialog, "licenseValid").Text);
+                        Ui.Click(dialog, "removeLicenseButton");
+                        Assert.False(File.Exists(keyFile));
+                        Assert.False(Ui.Get<Button>(dialog, "removeLicenseButton").Enabled);
+                        Ui.Click(dialog, "enterLicenseButton");
+                        Ui.Click(dialog, "okButton");
+                    }, wizard =>
+                    {
+                        Assert.IsType<LicenseWizard>(wizard);
+                        wizard.DialogResult = DialogResult.Cancel;
+                    });
+                }
+            }
+            finally
+            {
+                File.Delete(keyFile);
             }
             Setup saved = new Setup();
             Assert.Equal(new object[] { 9.0, 3.0, false, true, true },
