@@ -126,12 +126,6 @@ namespace UtilityLibrary.Wizards
 			get { return (this.wizardButtons & TWizardsButtons.bFinish) != 0 || this.pageIndex == this.pages.Count - 1; }
 		}
 
-		protected override void OnLoad(EventArgs e)
-		{
-			base.OnLoad(e);
-			this.ShowPage();
-		}
-
 		private void ShowPage()
 		{
 			WizardPageBase page = this.CurrentPage;

@@ -118,8 +118,9 @@ namespace Alvono.Obretix.AdministrationApplication
 
 		private void tree_MouseDown(object sender, MouseEventArgs e)
 		{
-			if (e.Button == MouseButtons.Right && this.tree.GetNodeAt(e.Location) != null)
-				this.tree.SelectedNode = this.tree.GetNodeAt(e.Location);
+			TreeNode node = this.tree.GetNodeAt(e.Location);
+			if (e.Button == MouseButtons.Right && node != null)
+				this.tree.SelectedNode = node;
 		}
 
 		private void tree_BeforeLabelEdit(object sender, NodeLabelEditEventArgs e)
