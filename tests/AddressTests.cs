@@ -18,6 +18,9 @@ namespace Obretix.Tests
             var bare = new Address(" bob@example.org ");
             Assert.Equal("", bare.Display);
             Assert.Equal("bob@example.org", bare.Value);
+            var escaped = new Address("\"Jane \\\"JR\\\" Roe\" <jane@example.com>");
+            Assert.Equal("Jane \"JR\" Roe", escaped.Display);
+            Assert.Equal("jane@example.com", escaped.Value);
         }
 
         [Fact]
@@ -27,6 +30,18 @@ namespace Obretix.Tests
             Assert.Equal(new[] { "jane@example.com", "ann@corp.example", "bob@corp.example" },
                 ((IAddress)list).GetRecipients().Cast<Address>().Select(address => address.Value));
             Assert.Equal("Roe, Jane", list.First().Display);
+            var escaped = new AddressList("Roe\\, Jane <jane@example.com>, bob@example.org");
+            Assert.Equal(new[] { "Roe, Jane|jane@example.com", "|bob@example.org" }, escaped.Cast<Address>().Select(address => address.Display + "|" + address.Value));
+        }
+
+        [Fact]
+        public void QuotedPrintableEncoder_EncodesEqualsSignsAndHighCharacters()
+        {
+            char[] text = "a=\u00e9\u20ac".ToCharArray();
+            var encoder = new QuotedPrintableEncoder();
+            byte[] bytes = new byte[encoder.GetByteCount(text, 0, text.Length, true)];
+            encoder.GetBytes(text, 0, text.Length, bytes, 0, true);
+            Assert.Equal("a=3d=e9?", Encoding.ASCII.GetString(bytes));
         }
 
         [Fact]

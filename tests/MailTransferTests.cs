@@ -47,7 +47,7 @@ namespace Obretix.Tests
         public void Session_DeliversToTheStaticAccountAndDeletesTheMessage()
         {
             var pop3 = new Pop3Script();
-            pop3.Messages.Add("From: \"Jane Roe\" <jane@example.com>\r\nTo: bob@example.org\r\nSubject: Hello\r\n\r\nBody line");
+            pop3.Messages.Add("From: \"Jane Roe\" <jane@example.com>\r\nTo: bob@example.org\r\nSubject: Hello\r\n\r\nBody line\r\n.signature");
             var smtp = new SmtpScript();
             using (var pop3Server = new ScriptServer("+OK ready", pop3.Reply))
             using (var smtpServer = new ScriptServer("220 ready", smtp.Reply))
@@ -60,7 +60,7 @@ namespace Obretix.Tests
                 Assert.Equal(new[] { "office@example.net" }, smtp.Recipients);
                 Assert.StartsWith("Received: from ", smtp.Data[0]);
                 Assert.Contains("with " + Service.VersionCode + " for office@example.net;", smtp.Data[0]);
-                Assert.EndsWith("Subject: Hello\r\n\r\nBody line\r\n", smtp.Data[0]);
+                Assert.EndsWith("Subject: Hello\r\n\r\nBody line\r\n.signature\r\n", smtp.Data[0]);
                 Assert.Contains("AUTH CRAM-MD5", smtpServer.Lines);
                 Assert.Contains("MAIL FROM: jane@example.com", smtpServer.Lines);
                 Assert.Equal(new[] { "USER user", "PASS secret", "STAT", "UIDL", "RETR 1", "DELE 1", "STAT", "QUIT" }, pop3Server.Lines);
@@ -119,6 +119,7 @@ namespace Obretix.Tests
                 Assert.DoesNotContain("RETR 1", pop3Server.Lines);
                 Assert.Empty(pop3.Deleted);
                 Assert.Equal("idle; failed with Can not connect to Test box.", Phase(mailbox));
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => pop3Server.Connections == 0, 5000), "the failed session keeps its connection");
                 Assert.Contains(EventLogMessages(), text => text.StartsWith("Error: Can not connect to Test box.") && text.Contains("-ERR invalid login"));
             }
         }

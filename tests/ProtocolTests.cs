@@ -74,6 +74,20 @@ namespace Obretix.Tests
         }
 
         [Fact]
+        public void SmtpProtocol_StuffsLinesThatBeginWithADot()
+        {
+            var script = new SmtpScript();
+            using (var server = new ScriptServer("220 ready", script.Reply))
+            {
+                var smtp = new Alvono.Obretix.Mail.SMTPProtocol("127.0.0.1", server.Port);
+                smtp.Login();
+                smtp.Send(null, "jane@example.com", "office@example.net", null, new MemoryStream(Encoding.ASCII.GetBytes("Subject: x\r\n\r\n.\r\n.dot\r\n")));
+                smtp.Logout();
+                Assert.EndsWith("\r\n\r\n.\r\n.dot\r\n", script.Data[0]);
+            }
+        }
+
+        [Fact]
         public void Pop3_ThrowsOnANegativeLoginAnswer()
         {
             var script = new Pop3Script();

@@ -25,10 +25,12 @@ namespace Obretix.Tests
             setup.MailBoxes.Add(single.Id, single);
             setup.MailBoxes.Add(team.Id, team);
             setup.SchedulerInterval = System.TimeSpan.FromMinutes(7);
+            setup.Pop3CommandDelay = System.TimeSpan.FromMilliseconds(3);
+            setup.NextMessageDelay = System.TimeSpan.FromMilliseconds(2);
             setup.Save();
 
             Setup loaded = new Setup();
-            Assert.Equal(7, loaded.SchedulerInterval.TotalMinutes);
+            Assert.Equal(new[] { 7.0, 3, 2 }, new[] { loaded.SchedulerInterval.TotalMinutes, loaded.Pop3CommandDelay.TotalMilliseconds, loaded.NextMessageDelay.TotalMilliseconds });
             MailBox singleLoaded = (MailBox)loaded.MailBoxes[single.Id];
             Assert.Equal("pop-secret", singleLoaded.Password);
             Assert.True(singleLoaded.LeaveMessages && singleLoaded.UseSsl);

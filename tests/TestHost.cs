@@ -74,6 +74,7 @@ namespace Obretix.Tests
         private readonly TcpListener listener;
         private readonly MemoryStream raw = new MemoryStream();
         public readonly List<string> Lines = new List<string>();
+        public int Connections;
 
         public ScriptServer(string greeting, Func<string, string> reply)
         {
@@ -105,6 +106,7 @@ namespace Obretix.Tests
 
         private void Talk(TcpClient client, string greeting, Func<string, string> reply)
         {
+            Interlocked.Increment(ref this.Connections);
             using (client)
             {
                 NetworkStream stream = client.GetStream();
@@ -139,6 +141,7 @@ namespace Obretix.Tests
                 {
                 }
             }
+            Interlocked.Decrement(ref this.Connections);
         }
 
         private static void Write(NetworkStream stream, string text)
@@ -180,7 +183,7 @@ namespace Obretix.Tests
                         list.AppendFormat("\r\n{0} uid{1}", i + 1, this.Messages.IndexOf(this.visible[i]));
                     return list.Append("\r\n.").ToString();
                 case "RETR":
-                    return "+OK\r\n" + this.visible[int.Parse(words[1]) - 1] + "\r\n.";
+                    return "+OK\r\n" + this.visible[int.Parse(words[1]) - 1].Replace("\r\n.", "\r\n..") + "\r\n.";
                 case "DELE":
                     this.Deleted.Add(this.visible[int.Parse(words[1]) - 1]);
                     return "+OK";
@@ -211,7 +214,7 @@ namespace Obretix.Tests
             {
                 if (line != ".")
                 {
-                    this.data.Append(line).Append("\r\n");
+                    this.data.Append(line.StartsWith(".") ? line.Substring(1) : line).Append("\r\n");
                     return null;
                 }
                 this.Recipients.Add(this.recipient);
@@ -224,6 +227,8 @@ namespace Obretix.Tests
             string verb = line.Split(' ')[0].ToUpperInvariant();
             switch (verb)
             {
+                case "HELO":
+                    return "250 test.local";
                 case "EHLO":
                     return "250-test.local\r\n250 AUTH " + this.Auth;
                 case "AUTH":

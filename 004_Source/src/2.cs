@@ -104,7 +104,8 @@ namespace Alvono.Mail.Smtp
 			var reader = new System.IO.StreamReader(messageData, this.Encoding);
 			while (reader.Peek() >= 0)
 			{
-				writer.WriteLine(reader.ReadLine());
+				string line = reader.ReadLine();
+				writer.WriteLine(line.StartsWith(".") ? "." + line : line);
 				this.OnReportActivity();
 			}
 			writer.Flush();

@@ -21,7 +21,7 @@ namespace Alvono.Mail.Pop3.Commands
 			{
 				if (!this.CheckAnswer(line) && line != ".")
 				{
-					this.writer.WriteLine(line);
+					this.writer.WriteLine(line.StartsWith(".") ? line.Substring(1) : line);
 					return;
 				}
 				base.OnReceived(line);

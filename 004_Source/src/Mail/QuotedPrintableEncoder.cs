@@ -23,7 +23,7 @@ namespace Alvono.Obretix.Mail
 			int Result = 0;
 			for (int i = 0; i < count; i++)
 			{
-				byte Code = System.Convert.ToByte(chars[CharIndex]);
+				byte Code = chars[CharIndex] > 255 ? System.Convert.ToByte('?') : System.Convert.ToByte(chars[CharIndex]);
 				if (NeedsEncoding(Code))
 					Result += 3;
 				else
@@ -41,7 +41,7 @@ namespace Alvono.Obretix.Mail
 			StringBuilder Bytes = new StringBuilder(3);
 			for (int i = 0; i < count; i++)
 			{
-				byte Code = System.Convert.ToByte(chars[CharIndex]);
+				byte Code = chars[CharIndex] > 255 ? System.Convert.ToByte('?') : System.Convert.ToByte(chars[CharIndex]);
 				if (NeedsEncoding(Code))
 				{
 					Bytes.Length = 0;

@@ -118,11 +118,18 @@ namespace Alvono.Obretix.Mail
 				foreach(string s in AddHeader)
 					Destination.WriteLine(s);
 			int Offset = 0;
+			bool LineStart = true;
 			do
 			{
 				Offset = Source.Read(Buffer, 0, Buffer.Length);
-				if (Offset > 0)
-					Destination.Write(Buffer, 0, Offset);
+				for (int i = 0; i < Offset; i++)
+				{
+					// a line that begins with a dot is sent with one more (dot-stuffing)
+					if (LineStart && Buffer[i] == '.')
+						Destination.Write('.');
+					Destination.Write(Buffer[i]);
+					LineStart = Buffer[i] == '\n';
+				}
 			} while (Offset > 0);
 			Destination.Flush();
 			SendCommand(".");

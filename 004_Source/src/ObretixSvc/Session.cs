@@ -114,40 +114,49 @@ namespace Alvono.Obretix
             Alvono.Mail.Pop3.Pop3Protocol pop3 = new Alvono.Mail.Pop3.Pop3Protocol(this.mailbox, Setup.Current.Pop3CommandDelay);
             pop3.ReportActivity += new EventHandler(protocol_ReportActivity);
 
-            this.Login(pop3);
-            this.total = this.GetStatistic(pop3);
-            Log.Report(Service.ApplicationCode,
-                string.Format("Connected successfully to {0}. {1} message{2} ({3} B) awaiting.",
-                this.mailbox.Name, this.total.Count, this.total.Count == 1 ? string.Empty : "s", this.total.Size), System.Diagnostics.EventLogEntryType.Information);
-
-            TimeSpan keepAliveInterval = TimeSpan.FromSeconds(30);
-            Timer watchDog = new Timer(new TimerCallback(this.pop3_KeepAlive), pop3,
-                keepAliveInterval, keepAliveInterval);
             try
             {
-                Dictionary<string, bool> existingMessageIds = new Dictionary<string, bool>();
-                for (int index = 0; index < this.total.Count && !this.stopRequested; index++)
+                this.Login(pop3);
+                this.total = this.GetStatistic(pop3);
+                Log.Report(Service.ApplicationCode,
+                    string.Format("Connected successfully to {0}. {1} message{2} ({3} B) awaiting.",
+                    this.mailbox.Name, this.total.Count, this.total.Count == 1 ? string.Empty : "s", this.total.Size), System.Diagnostics.EventLogEntryType.Information);
+
+                TimeSpan keepAliveInterval = TimeSpan.FromSeconds(30);
+                Timer watchDog = new Timer(new TimerCallback(this.pop3_KeepAlive), pop3,
+                    keepAliveInterval, keepAliveInterval);
+                try
                 {
-                    string messageId = this.TransferMessage(pop3, index);
-                    if (messageId != null)
-                        existingMessageIds.Add(messageId, true);
+                    Dictionary<string, bool> existingMessageIds = new Dictionary<string, bool>();
+                    for (int index = 0; index < this.total.Count && !this.stopRequested; index++)
+                    {
+                        string messageId = this.TransferMessage(pop3, index);
+                        if (messageId != null)
+                            existingMessageIds.Add(messageId, true);
 
-                    this.lastActivity = DateTime.Now;
-                    if (Setup.Current.NextMessageDelay > TimeSpan.Zero)
-                        Thread.Sleep(Setup.Current.NextMessageDelay);
+                        this.lastActivity = DateTime.Now;
+                        if (Setup.Current.NextMessageDelay > TimeSpan.Zero)
+                            Thread.Sleep(Setup.Current.NextMessageDelay);
+                    }
+                    this.total = GetStatistic(pop3);
+                    if (this.total.Count == 0)
+                        MessageRecords.Clear(this.mailbox.Id);
+                    if (!this.stopRequested)
+                        MessageRecords.Clear(this.mailbox.Id, existingMessageIds);
                 }
-                this.total = GetStatistic(pop3);
-                if (this.total.Count == 0)
-                    MessageRecords.Clear(this.mailbox.Id);
-                if (!this.stopRequested)
-                    MessageRecords.Clear(this.mailbox.Id, existingMessageIds);
-            }
-            finally
-            {
-                watchDog.Dispose();
-            }
+                finally
+                {
+                    watchDog.Dispose();
+                }
 
-            this.Logout(pop3);
+                this.Logout(pop3);
+            }
+            catch
+            {
+                // drops the connection that a failed session leaves open
+                pop3.Dispose();
+                throw;
+            }
             Activity.ReportSuccess(this.mailbox.Id);
             Log.Report(Service.ApplicationCode,
                 string.Format("Finished mail transfer session for {0}.",

@@ -56,16 +56,18 @@ namespace Alvono.Obretix.Mail {
 				destination = display;
 			for (int index = 0; index < text.Length; index ++) {
 				char ch = text[index];
-				if (ch == '\\') {
+				if (ch == '\\' || inQuote) {
 					validQuote = false;
 					if (inQuote) {
 						if (destination != null)
 							destination.Append(ch);
+						inQuote = false;
 					}
 					else
 						inQuote = true;
 				}
-				inQuote = false;
+				else
+					validQuote = true;
 				if (validQuote) {
 					switch (ch) {
 						case '"':
@@ -195,14 +197,13 @@ namespace Alvono.Obretix.Mail {
 				buffer = new StringBuilder();
 			for (int index = 0; index < text.Length; index ++) {
 				char ch = text[index];
-				if (ch == '\\') {
+				if (ch == '\\' || inQuote) {
 					parseChars = false;
-					if (inQuote)
-						buffer.Append(ch);
-					else
-						inQuote = true;
+					buffer.Append(ch);
+					inQuote = !inQuote;
 				}
-				inQuote = false;
+				else
+					parseChars = true;
 				if (parseChars) {
 					switch (ch) {
 						case ':':

@@ -174,6 +174,8 @@ namespace Alvono.Obretix {
 			registry.SetValue(DisableReportingValue, disableReporting);
 			registry.SetValue(IntervalValue, (int)schedulerInterval.TotalMinutes);
 			registry.SetValue(SessionTimeoutValue, (int)sessionTimeout.TotalMinutes);
+			registry.SetValue(Pop3CommandDelayValue, (int)pop3CommandDelay.TotalMilliseconds);
+			registry.SetValue(NextMessageDelayValue, (int)nextMessageDelay.TotalMilliseconds);
 			RegistryKey smtp = registry.CreateSubKey(SMTPKey);
 			RegistryKey pop3 = registry.CreateSubKey(POP3Key);
 			foreach (MailBox mailbox in MailBoxes.Values)
