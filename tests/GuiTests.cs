@@ -24,7 +24,7 @@ namespace Obretix.Tests
             Setup setup = new Setup();
             setup.MailBoxes.Clear();
             MailBox mailbox = new MailBox(name, "127.0.0.1", port, false, "user", "secret");
-            mailbox.Router = new TemplateRouter(new MailAccount("*@corp.example", "smtp.corp.example", 25, false, "*@corp.example"),
+            mailbox.Router = new TemplateRouter(new MailAccount("*@corp.example", "smtp.corp.example", 25, false, "*@corp.example") { Login = "relay", Password = "relay-secret" },
                 new MailAccount("postmaster@corp.example", "smtp.corp.example", 25, false, "postmaster@corp.example"));
             setup.MailBoxes.Add(mailbox.Id, mailbox);
             setup.Save();
@@ -110,8 +110,10 @@ namespace Obretix.Tests
                     Ui.Answer("Can not connect to computer 'mailhost'.", DialogResult.OK));
                 Assert.Single(root.Nodes);
 
+                object host = root.Nodes[0].Tag, mailbox = root.Nodes[0].Nodes[0].Tag;
                 Task(form, root.Nodes[0], "&Disconnect").PerformClick();
                 Assert.Empty(root.Nodes);
+                Assert.False(Ui.Get<Timer>(host, "timer").Enabled || Ui.Get<Timer>(mailbox, "timer").Enabled);
             }
         }
 

@@ -42,9 +42,11 @@ namespace Obretix.Tests
                 Assert.Equal("Renamed", node.Text);
                 Assert.Equal("Renamed", Saved(mailbox).Name);
 
+                object deleted = node.Tag;
                 Ui.Run(() => GuiTests.Task(form, node, "&Delete").PerformClick(),
                     Ui.Answer("Are you sure you want to remove mailbox Renamed from configuration of host .?", DialogResult.Yes));
                 Assert.Empty(host.Nodes);
+                Assert.False(Ui.Get<Timer>(deleted, "timer").Enabled);
                 Assert.Empty(new Setup().MailBoxes);
             }
         }
@@ -80,21 +82,26 @@ namespace Obretix.Tests
                     Assert.Equal("Mailbox Properties: Sales", dialog.Text);
                     Assert.Equal("********", Ui.Get<TextBox>(dialog, "incomingPassword").Text);
                     Ui.Get<RadioButton>(dialog, "staticAddressingOption").Checked = true;
-                    Assert.False(Ui.Get<Button>(dialog, "okButton").Enabled);
+                    Assert.False(Ui.Get<Button>(dialog, "okButton").Enabled || Ui.Get<Button>(dialog, "applyButton").Enabled);
                     Assert.Equal("This field is required.", Ui.Get<ErrorProvider>(dialog, "errorProvider").GetError(Ui.Get<Control>(dialog, "deliveryAddress")));
                     Ui.Get<Control>(dialog, "deliveryAddress").Text = "sales@example.com";
                     Ui.Get<CheckBox>(dialog, "smtpUseSsl").Checked = true;
                     Assert.Equal(465, Ui.Get<NumericUpDown>(dialog, "outgoingPort").Value);
+                    Ui.Get<TextBox>(dialog, "incomingPassword").Focus();
+                    Ui.Get<TabControl>(dialog, "tabs").SelectedTab = Ui.Get<TabPage>(dialog, "outgoingMailPage");
+                    Ui.Get<TextBox>(dialog, "outgoingPassword").Focus();
                     Ui.Click(dialog, "applyButton");
                     Assert.False(Ui.Get<Button>(dialog, "applyButton").Enabled);
                     MailBox applied = Saved(mailbox);
                     Assert.Equal("secret", applied.Password);
-                    Assert.Equal(new object[] { "sales@example.com", 465, true }, new object[] { ((MailBoxRouter)applied.Router).Account.Address, ((MailBoxRouter)applied.Router).Account.Port, ((MailBoxRouter)applied.Router).Account.UseSsl });
+                    MailAccount account = ((MailBoxRouter)applied.Router).Account;
+                    Assert.Equal(new object[] { "sales@example.com", 465, true, "relay-secret" }, new object[] { account.Address, account.Port, account.UseSsl, account.Password });
                     Ui.Get<Control>(dialog, "mailboxName").Text = "Sales desk";
                     Ui.Get<TextBox>(dialog, "incomingPassword").Text = "retyped";
                     Ui.Click(dialog, "okButton");
                 });
                 Assert.Equal("Sales desk", node.Text);
+                Assert.Contains("Send By=smtp://smtp.corp.example:465", GuiTests.Details(form));
                 Assert.Equal(new[] { "Sales desk", "retyped" }, new[] { Saved(mailbox).Name, Saved(mailbox).Password });
             }
         }

@@ -96,6 +96,11 @@ namespace Alvono.Obretix.AdministrationApplication
 		/// </summary>
 		private void LoadMailboxes()
 		{
+			foreach(MailboxConfigurationNode node in mailboxes)
+			{
+				node.Dispose();
+			}
+
 			mailboxes.Clear();
 
 			foreach(MailBox mailbox in setup.MailBoxes.Values)
@@ -116,7 +121,7 @@ namespace Alvono.Obretix.AdministrationApplication
 			{
 				controller.Refresh();
 
-				if (status != controller.Status)
+				if (status != controller.Status || !isControllerResponding)
 				{
 					status = controller.Status;
 					isControllerResponding = true;
@@ -135,6 +140,12 @@ namespace Alvono.Obretix.AdministrationApplication
 		/// </summary>
 		private void Disconnect_Selected(object sender, System.EventArgs e)
 		{
+			timer.Dispose();
+			foreach(MailboxConfigurationNode node in mailboxes)
+			{
+				node.Dispose();
+			}
+
 			if (parent != null)
 			{
 				parent.DeleteChildNode(this);

@@ -867,7 +867,7 @@ namespace Alvono.Obretix.AdministrationApplication
 			set 
 			{
 				isChanged = value;
-				applyButton.Enabled = isChanged;
+				applyButton.Enabled = isChanged && IsValid;
 				okButton.Enabled = IsValid;
 			}
 		}
@@ -1073,14 +1073,18 @@ namespace Alvono.Obretix.AdministrationApplication
 
 		private void incomingPassword_Enter(object sender, System.EventArgs e)
 		{
-			if (this.ActiveControl == incomingPassword && ! isIncomingPasswordChanged)
+			if (this.ActiveControl == incomingPassword && ! isIncomingPasswordChanged)  {
 				incomingPassword.Text = string.Empty;
+				isIncomingPasswordChanged = false;
+			}
 		}
 
 		private void outgoingPassword_Enter(object sender, System.EventArgs e)
 		{
-			if (this.ActiveControl == outgoingPassword && ! isOutgoingPasswordChanged)
+			if (this.ActiveControl == outgoingPassword && ! isOutgoingPasswordChanged)  {
 				outgoingPassword.Text = string.Empty;
+				isOutgoingPasswordChanged = false;
+			}
 		}
 
 		private void outgoingUserName_TextChanged(object sender, System.EventArgs e)

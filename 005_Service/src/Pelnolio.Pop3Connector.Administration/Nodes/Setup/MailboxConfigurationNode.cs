@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace Alvono.Obretix.AdministrationApplication
 {
-	public class MailboxConfigurationNode: INameEditableNode
+	public class MailboxConfigurationNode: INameEditableNode, IDisposable
 	{
 		private IAdministrationNode parent;
 		private Setup setup;
@@ -72,6 +72,12 @@ namespace Alvono.Obretix.AdministrationApplication
             MailboxConfigurationDialog dialog = new MailboxConfigurationDialog(this.setup, this.mailbox);
             if(dialog.ShowDialog() == DialogResult.OK)
             {
+                // takes the details of the changed settings from a node built anew
+                using (MailboxConfigurationNode changed = new MailboxConfigurationNode(this.parent, this.setup, this.mailbox))
+                {
+                    this.activity = changed.activity;
+                    this.details = changed.details;
+                }
                 this.OnRefresh();
             }
 		}
@@ -106,6 +112,11 @@ namespace Alvono.Obretix.AdministrationApplication
             {
                 Refresh(this, new EventArgs());
             }
+        }
+
+        public void Dispose()
+        {
+            this.timer.Dispose();
         }
 
         #region INameEditableNode Members
