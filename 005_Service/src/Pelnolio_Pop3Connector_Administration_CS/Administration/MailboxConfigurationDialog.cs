@@ -867,8 +867,9 @@ namespace Alvono.Obretix.AdministrationApplication
 			set 
 			{
 				isChanged = value;
-				applyButton.Enabled = isChanged && IsValid;
-				okButton.Enabled = IsValid;
+				bool isValid = IsValid;
+				applyButton.Enabled = isChanged && isValid;
+				okButton.Enabled = isValid;
 			}
 		}
 
