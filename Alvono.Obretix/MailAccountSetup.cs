@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using System;
+using Alvono.Mail.Smtp;
 using Alvono.Obretix.Utility;
 
 namespace Alvono.Obretix
@@ -25,7 +26,7 @@ namespace Alvono.Obretix
             account.Address = SafeRegistry.ReadString(Registry, EMailValue, "");
             account.Disabled = SafeRegistry.ReadBool(Registry, DisabledValue, false);
             account.Name = SafeRegistry.ReadString(Registry, NameValue, "");
-            account.Port = SafeRegistry.ReadInt(Registry, PortValue, 25);
+            account.Port = SafeRegistry.ReadInt(Registry, PortValue, SmtpProtocol.DefaultPort);
             account.Host = SafeRegistry.ReadString(Registry, ServerValue, "");
             account.Login = Encryption.DecryptHex(SafeRegistry.ReadString(Registry, LoginValue, ""));
             account.Password = Encryption.DecryptHex(SafeRegistry.ReadString(Registry, PasswordValue, ""));

@@ -1,4 +1,5 @@
 using Microsoft.Win32;
+using Alvono.Mail.Pop3;
 using Alvono.Obretix.Utility;
 
 namespace Alvono.Obretix
@@ -29,7 +30,7 @@ namespace Alvono.Obretix
                 account.Login = Encryption.DecryptHex(SafeRegistry.ReadString(Registry, LoginValue, ""));
                 account.Name = SafeRegistry.ReadString(Registry, NameValue, "");
                 account.Password = Encryption.DecryptHex(SafeRegistry.ReadString(Registry, PasswordValue, ""));
-                account.Port = SafeRegistry.ReadInt(Registry, PortValue, 110);
+                account.Port = SafeRegistry.ReadInt(Registry, PortValue, Pop3Protocol.DefaultPort);
                 account.Host = SafeRegistry.ReadString(Registry, ServerValue, "");
                 account.LeaveMessages = SafeRegistry.ReadBool(Registry, DoNotClean, false);
                 account.UseSsl = SafeRegistry.ReadBool(Registry, UseSslValue, false);

@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
+using Alvono.Mail.Pop3;
+using Alvono.Mail.Smtp;
 
 namespace Alvono.Obretix.AdministrationApplication
 {
@@ -1030,10 +1032,10 @@ namespace Alvono.Obretix.AdministrationApplication
 			// configure default parameters
 			incomingPort.Minimum = 0;
 			incomingPort.Maximum = ushort.MaxValue;
-			incomingPort.Value = 110;
+			incomingPort.Value = Pop3Protocol.DefaultPort;
 			outgoingPort.Minimum = 0;
 			outgoingPort.Maximum = ushort.MaxValue;
-			outgoingPort.Value = 25;
+			outgoingPort.Value = SmtpProtocol.DefaultPort;
 
 			// add used settings
 			incomingServer.Items.AddRange(setup.IncomingServers);
@@ -1423,33 +1425,33 @@ namespace Alvono.Obretix.AdministrationApplication
 
         private void smtpDoNotUseSsl_CheckedChanged(object sender, EventArgs e)
         {
-            if (outgoingPort.Value == 465)
+            if (outgoingPort.Value == SmtpProtocol.DefaultSecurePort)
             {
-                outgoingPort.Value = 25;
+                outgoingPort.Value = SmtpProtocol.DefaultPort;
             }
         }
 
         private void smtpUseSsl_CheckedChanged(object sender, EventArgs e)
         {
-            if (outgoingPort.Value == 25)
+            if (outgoingPort.Value == SmtpProtocol.DefaultPort)
             {
-                outgoingPort.Value = 465;
+                outgoingPort.Value = SmtpProtocol.DefaultSecurePort;
             }
         }
 
         private void pop3DoNotUseSsl_CheckedChanged(object sender, EventArgs e)
         {
-            if (incomingPort.Value == 995)
+            if (incomingPort.Value == Pop3Protocol.DefaultSecurePort)
             {
-                incomingPort.Value = 110;
+                incomingPort.Value = Pop3Protocol.DefaultPort;
             }
         }
 
         private void pop3UseSsl_CheckedChanged(object sender, EventArgs e)
         {
-            if (incomingPort.Value == 110)
+            if (incomingPort.Value == Pop3Protocol.DefaultPort)
             {
-                incomingPort.Value = 995;
+                incomingPort.Value = Pop3Protocol.DefaultSecurePort;
             }
         }
         #endregion

@@ -8,6 +8,8 @@ using System.Windows.Forms;
 
 
 using Alvono.Obretix.Mail;
+using Alvono.Mail.Pop3;
+using Alvono.Mail.Smtp;
 
 namespace Alvono.Obretix.AdministrationApplication
 {
@@ -965,10 +967,10 @@ namespace Alvono.Obretix.AdministrationApplication
 		private void MailboxConfigurationDialog_Load(object sender, System.EventArgs e)
 		{
 			incomingPort.Minimum = 0;
-			incomingPort.Maximum = 0xffff;
+			incomingPort.Maximum = ushort.MaxValue;
 
 			outgoingPort.Minimum = 0;
-			outgoingPort.Maximum = 0xffff;
+			outgoingPort.Maximum = ushort.MaxValue;
 
 			tabs.SelectedTab = incomingMailPage;
 
@@ -1096,24 +1098,24 @@ namespace Alvono.Obretix.AdministrationApplication
 		private void pop3UseSsl_CheckedChanged(object sender, System.EventArgs e)
 		{
 			if (pop3UseSsl.Checked)  {
-				if (incomingPort.Value == 110)
-					incomingPort.Value = 995;
+				if (incomingPort.Value == Pop3Protocol.DefaultPort)
+					incomingPort.Value = Pop3Protocol.DefaultSecurePort;
 			}
 			else  {
-				if (incomingPort.Value == 995)
-					incomingPort.Value = 110;
+				if (incomingPort.Value == Pop3Protocol.DefaultSecurePort)
+					incomingPort.Value = Pop3Protocol.DefaultPort;
 			}
 		}
 
 		private void smtpUseSsl_CheckedChanged(object sender, System.EventArgs e)
 		{
 			if (smtpUseSsl.Checked)  {
-				if (outgoingPort.Value == 25)
-					outgoingPort.Value = 465;
+				if (outgoingPort.Value == SmtpProtocol.DefaultPort)
+					outgoingPort.Value = SmtpProtocol.DefaultSecurePort;
 			}
 			else  {
-				if (outgoingPort.Value == 465)
-					outgoingPort.Value = 25;
+				if (outgoingPort.Value == SmtpProtocol.DefaultSecurePort)
+					outgoingPort.Value = SmtpProtocol.DefaultPort;
 			}
 
 		}

@@ -8,7 +8,7 @@ namespace Alvono.Mail.Pop3.Commands
 		private const string CommandTemplate = "DELE {0}";
 
 		public Dele(Pop3Protocol protocol, int messageNumber)
-			: base(protocol, string.Format("DELE {0}", messageNumber + 1))
+			: base(protocol, string.Format(CommandTemplate, messageNumber + 1))
 		{
 		}
 	}

@@ -30,7 +30,7 @@ namespace Alvono.Mail.Pop3.Commands
 		public override void OnReceived(string line)
 		{
 			base.OnReceived(line);
-			if (line == ".")
+			if (line == EndOfResponse)
 			{
 				this.isWaiting = false;
 			}

@@ -8,7 +8,7 @@ namespace Alvono.Mail.Pop3.Commands
 		private const string CommandTemplate = "NOOP";
 
 		public Noop(Pop3Protocol protocol)
-			: base(protocol, "NOOP")
+			: base(protocol, CommandTemplate)
 		{
 		}
 	}

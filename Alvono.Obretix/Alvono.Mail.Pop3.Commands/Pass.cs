@@ -13,12 +13,12 @@ namespace Alvono.Mail.Pop3.Commands
 		{
 			get
 			{
-				return string.Format("PASS {0}", new string('*', 8));
+				return string.Format(CommandTemplate, new string(PasswordMaskChar, PasswordMaskLength));
 			}
 		}
 
 		public Pass(Pop3Protocol protocol, string password)
-			: base(protocol, string.Format("PASS {0}", password))
+			: base(protocol, string.Format(CommandTemplate, password))
 		{
 		}
 	}

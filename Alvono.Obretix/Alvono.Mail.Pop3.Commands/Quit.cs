@@ -8,7 +8,7 @@ namespace Alvono.Mail.Pop3.Commands
 		private const string CommandTemplate = "QUIT";
 
 		public Quit(Pop3Protocol protocol)
-			: base(protocol, "QUIT")
+			: base(protocol, CommandTemplate)
 		{
 		}
 	}

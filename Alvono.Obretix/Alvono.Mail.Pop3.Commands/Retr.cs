@@ -10,7 +10,7 @@ namespace Alvono.Mail.Pop3.Commands
 		private const string CommandTemplate = "RETR {0}";
 
 		public Retr(Pop3Protocol protocol, int position, Stream storage)
-			: base(protocol, string.Format("RETR {0}", position + 1))
+			: base(protocol, string.Format(CommandTemplate, position + 1))
 		{
 			this.writer = new StreamWriter(storage, protocol.Encoding);
 		}
@@ -19,7 +19,7 @@ namespace Alvono.Mail.Pop3.Commands
 		{
 			if (line != null)
 			{
-				if (!this.CheckAnswer(line) && line != ".")
+				if (!this.CheckAnswer(line) && line != EndOfResponse)
 				{
 					this.writer.WriteLine(line.StartsWith(".") ? line.Substring(1) : line);
 					return;

@@ -27,7 +27,7 @@ namespace Alvono.Mail.Pop3.Commands
 		}
 
 		public Stat(Pop3Protocol protocol)
-			: base(protocol, "STAT")
+			: base(protocol, CommandTemplate)
 		{
 		}
 

@@ -24,7 +24,7 @@ namespace Alvono.Mail.Pop3.Commands
 		}
 
 		public Uidl(Pop3Protocol protocol)
-			: base(protocol, "UIDL")
+			: base(protocol, CommandTemplate)
 		{
 			this.identifiers = new Hashtable();
 			this.isSupported = true;

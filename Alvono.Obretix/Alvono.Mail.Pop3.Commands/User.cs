@@ -8,7 +8,7 @@ namespace Alvono.Mail.Pop3.Commands
 		private const string CommandTemplate = "USER {0}";
 
 		public User(Pop3Protocol protocol, string userName)
-			: base(protocol, string.Format("USER {0}", userName))
+			: base(protocol, string.Format(CommandTemplate, userName))
 		{
 		}
 	}

@@ -28,11 +28,11 @@ namespace Alvono.Mail.Pop3
 		{
 			get
 			{
-				if (base.UseSsl)
+				if (this.UseSsl)
 				{
-					return "pop3s";
+					return Pop3Protocol.SslProtocolName;
 				}
-				return "pop3";
+				return Pop3Protocol.ProtocolName;
 			}
 		}
 
@@ -66,13 +66,7 @@ namespace Alvono.Mail.Pop3
 			{
 				return base.ToString();
 			}
-			return string.Format("{0}://{1}@{2}:{3}", new object[]
-			{
-				this.Name,
-				this.settings.Login,
-				this.settings.Host,
-				this.settings.Port
-			});
+			return string.Format(UriTemplate, this.Name, this.settings.Login, this.settings.Host, this.settings.Port);
 		}
 
 		public override void Open()

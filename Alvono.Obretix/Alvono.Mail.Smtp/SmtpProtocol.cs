@@ -40,7 +40,7 @@ namespace Alvono.Mail.Smtp
 			{
 				return base.ToString();
 			}
-			return string.Format("{0}://{1}:{2}", this.Name, this.settings.Host, this.settings.Port);
+			return string.Format(UriTemplate, this.Name, this.settings.Host, this.settings.Port);
 		}
 
 		public override void Open()

@@ -8,7 +8,7 @@ namespace Alvono.Obretix.Mail {
 		public EncodingType TransferEncoding;
 
 		public Content() {
-			Type = "text/plain";
+			Type = Mime.TextPlain;
 			TransferEncoding = EncodingType.QuotedPrintable;
 		}
 
@@ -19,7 +19,7 @@ namespace Alvono.Obretix.Mail {
 
 	public class AlternativePartContent : MultiplePartContent {
 		public AlternativePartContent() : base() {
-			Type = "multipart/alternative";
+			Type = Mime.MultipartAlternative;
 		}
 	}
 
@@ -32,7 +32,7 @@ namespace Alvono.Obretix.Mail {
 		}
 
 		public Attachment() : base() {
-			Type = "application/octet-stream";
+			Type = Mime.ApplicationOctetStream;
 			TransferEncoding = EncodingType.Base64;
 			data = new System.IO.MemoryStream();
 		}

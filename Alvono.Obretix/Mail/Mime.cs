@@ -9,7 +9,7 @@ namespace Alvono.Obretix.Mail
 		public const string TextHtml = "text/html";
 		public const string MultipartMixed = "multipart/mixed";
 		public const string MultipartAlternative = "multipart/alternative";
-		public const string ApplicationOcetStream = "application/octet-stream";
+		public const string ApplicationOctetStream = "application/octet-stream";
 		
 		public Mime()
 		{
