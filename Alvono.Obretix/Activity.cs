@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Microsoft.Win32;
+using Alvono.Obretix.Utility;
 
 namespace Alvono.Obretix {
 
@@ -127,7 +128,7 @@ namespace Alvono.Obretix {
 			registry.Close();
 			key = Path.Combine(key, e.GetType().FullName);
 			RegistryKey type = Registry.LocalMachine.CreateSubKey(key);
-			int count = global::Alvono.Obretix.Utility.SafeRegistry.ReadInt(type, e.Message, 0) + 1;
+			int count = SafeRegistry.ReadInt(type, e.Message, 0) + 1;
 			type.SetValue(e.Message, count);
 			type.Close();
 			Report(Id, false, string.Format("{0}; failed with {1}", IdleText, e.Message));
@@ -138,9 +139,9 @@ namespace Alvono.Obretix {
 				return;
 			string key = Path.Combine(ActivityKeyPath(Id), Activity.SuccessKey);
 			RegistryKey registry = Registry.LocalMachine.CreateSubKey(key);
-			int count = global::Alvono.Obretix.Utility.SafeRegistry.ReadInt(registry, Activity.CountValue, 0) + 1;
+			int count = SafeRegistry.ReadInt(registry, Activity.CountValue, 0) + 1;
 			registry.SetValue(Activity.CountValue, count);
-			int size = global::Alvono.Obretix.Utility.SafeRegistry.ReadInt(registry, Activity.SizeValue, 0) + (int)Size;
+			int size = SafeRegistry.ReadInt(registry, Activity.SizeValue, 0) + (int)Size;
 			registry.SetValue(Activity.SizeValue, size);
 			registry.Close();
 		}

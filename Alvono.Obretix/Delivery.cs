@@ -128,15 +128,13 @@ namespace Alvono.Obretix
 
 		private IPHostEntry GetHostEntry(string hostName)
 		{
-			IPHostEntry result = null;
 			try
 			{
-				result = Dns.GetHostEntry(hostName);
-				return result;
+				return Dns.GetHostEntry(hostName);
 			}
 			catch (SocketException)
 			{
-				result = new IPHostEntry();
+				IPHostEntry result = new IPHostEntry();
 				result.HostName = hostName;
 				result.AddressList = new IPAddress[]
 					{

@@ -63,19 +63,18 @@ namespace Alvono.Obretix
         {
             if (this.Router != null)
             {
-                IMailRouter router = this.Router;
                 Hashtable destinations = new Hashtable(StringComparer.CurrentCultureIgnoreCase);
 
                 MailAccount destination;
                 foreach (Address recipient in Header.GetRecipients())
                 {
-                    destination = router.RouteAddress(recipient);
+                    destination = this.Router.RouteAddress(recipient);
                     if (destination != null && !destinations.ContainsKey(destination.Address))
                         destinations.Add(destination.Address, destination);
                 }
                 if (destinations.Count == 0)
                 {
-                    destination = router.RouteUndeliverable();
+                    destination = this.Router.RouteUndeliverable();
                     if (destination != null)
                         destinations.Add(destination.Address, destination);
                 }

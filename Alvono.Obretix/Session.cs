@@ -111,7 +111,7 @@ namespace Alvono.Obretix
             Log.Report(Service.ApplicationCode,
                 string.Format("Started mail transfer session for {0}.",
                 this.mailbox.Name), System.Diagnostics.EventLogEntryType.Information);
-            Alvono.Mail.Pop3.Pop3Protocol pop3 = new Alvono.Mail.Pop3.Pop3Protocol(this.mailbox, Setup.Current.Pop3CommandDelay);
+            Pop3Protocol pop3 = new Pop3Protocol(this.mailbox, Setup.Current.Pop3CommandDelay);
             pop3.ReportActivity += new EventHandler(protocol_ReportActivity);
 
             try

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections;
 using Microsoft.Win32;
+using Alvono.Obretix.Utility;
 
 namespace Alvono.Obretix {
 	public class Setup {
@@ -131,13 +132,13 @@ namespace Alvono.Obretix {
 		void Load() {
 			mailboxes = new Hashtable();
 			RegistryKey registry = root.OpenSubKey(Path.Combine(ObretixKey, SetupKey), false);
-			verboseLog = global::Alvono.Obretix.Utility.SafeRegistry.ReadBool(registry, VerboseValue, false);
-			disableConcurrentConnections = global::Alvono.Obretix.Utility.SafeRegistry.ReadBool(registry, DisableConcurrentConnectionsValue, false);
-			disableReporting = global::Alvono.Obretix.Utility.SafeRegistry.ReadBool(registry, DisableReportingValue, false);
-			schedulerInterval = TimeSpan.FromMinutes(global::Alvono.Obretix.Utility.SafeRegistry.ReadInt(registry, IntervalValue, 1));
-			sessionTimeout = TimeSpan.FromMinutes(global::Alvono.Obretix.Utility.SafeRegistry.ReadInt(registry, SessionTimeoutValue, 5));
-			pop3CommandDelay = TimeSpan.FromMilliseconds(global::Alvono.Obretix.Utility.SafeRegistry.ReadInt(registry, Pop3CommandDelayValue, 0));
-			nextMessageDelay = TimeSpan.FromMilliseconds(global::Alvono.Obretix.Utility.SafeRegistry.ReadInt(registry, NextMessageDelayValue, 0));
+			verboseLog = SafeRegistry.ReadBool(registry, VerboseValue, false);
+			disableConcurrentConnections = SafeRegistry.ReadBool(registry, DisableConcurrentConnectionsValue, false);
+			disableReporting = SafeRegistry.ReadBool(registry, DisableReportingValue, false);
+			schedulerInterval = TimeSpan.FromMinutes(SafeRegistry.ReadInt(registry, IntervalValue, 1));
+			sessionTimeout = TimeSpan.FromMinutes(SafeRegistry.ReadInt(registry, SessionTimeoutValue, 5));
+			pop3CommandDelay = TimeSpan.FromMilliseconds(SafeRegistry.ReadInt(registry, Pop3CommandDelayValue, 0));
+			nextMessageDelay = TimeSpan.FromMilliseconds(SafeRegistry.ReadInt(registry, NextMessageDelayValue, 0));
 			if (registry != null) {
 				RegistryKey smtp = registry.OpenSubKey(SMTPKey, false);
 				RegistryKey pop3 = registry.OpenSubKey(POP3Key, false);
