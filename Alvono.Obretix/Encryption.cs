@@ -2,6 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using System.Collections;
+using Alvono.Obretix.Utility;
 
 namespace Alvono.Obretix
 {
@@ -13,16 +14,15 @@ namespace Alvono.Obretix
 			// encryption of data must produce a byte
             // pattern that changes upon each new encryption.
             // store each char as a byte in reverse order and mask it
-            StringBuilder newString = new StringBuilder(text);
             ArrayList result = new ArrayList();
             Random r = new Random();
 
-            int preMask = r.Next(newString.Length + 5);
+            int paddingLength = r.Next(text.Length + 5);
 
             byte mask = (byte)r.Next(256);
 
             // see whether the padding is before the string or after the string
-            int determiner = newString.Length;
+            int determiner = text.Length;
             bool before = (r.Next(100) < 50);
 
             if (before) {
@@ -33,13 +33,13 @@ namespace Alvono.Obretix
 
             // build padding
             if (before) {
-                for (int count = 0; count < preMask; count ++)
+                for (int count = 0; count < paddingLength; count ++)
                     result.Add((byte)r.Next(256));
             }
-            for (int count = newString.Length - 1; count >= 0; count --)
-                result.Add((byte)(newString[count] ^ mask));
+            for (int count = text.Length - 1; count >= 0; count --)
+                result.Add((byte)(text[count] ^ mask));
             if (!before) {
-                for (int count = 0; count < preMask; count ++)
+                for (int count = 0; count < paddingLength; count ++)
                     result.Add((byte)r.Next(256));
             }
             byte[] data = new byte[result.Count];
@@ -52,9 +52,9 @@ namespace Alvono.Obretix
 				return "";
 
             // length and padding position from first byte
-            byte preMask = (byte)(source[0] ^ 170);
-            bool before = ((preMask & 128) != 0);
-            preMask = (byte)(preMask & 127);
+            byte length = (byte)(source[0] ^ 170);
+            bool before = ((length & 128) != 0);
+            length = (byte)(length & 127);
             // build character array
             StringBuilder result = new StringBuilder();
 
@@ -64,18 +64,18 @@ namespace Alvono.Obretix
             if (before)
                 start = source.Length - 1;
 			else
-                start = preMask + 1;
-            for (int count = start; (count > 0) && (result.Length < preMask); count --)
+                start = length + 1;
+            for (int count = start; (count > 0) && (result.Length < length); count --)
                 result.Append(Convert.ToChar(source[count] ^ mask));
 			return result.ToString();
         }
 
         public static string DecryptHex(string Text) {
-			return Decrypt(global::Alvono.Obretix.Utility.HexString.Decode(Text));
+			return Decrypt(HexString.Decode(Text));
 		}
 		
 		public static string EncryptHex(string text) {
-			return global::Alvono.Obretix.Utility.HexString.Encode(Encrypt(text));
+			return HexString.Encode(Encrypt(text));
 		}
 	}
 }

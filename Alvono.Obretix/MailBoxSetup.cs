@@ -25,15 +25,15 @@ namespace Alvono.Obretix
         {
             if (Registry != null && RegistrySMTP != null)
             {
-                MailBox account = new MailBox(Id);
-                account.Disabled = SafeRegistry.ReadBool(Registry, DisabledValue, false);
-                account.Login = Encryption.DecryptHex(SafeRegistry.ReadString(Registry, LoginValue, ""));
-                account.Name = SafeRegistry.ReadString(Registry, NameValue, "");
-                account.Password = Encryption.DecryptHex(SafeRegistry.ReadString(Registry, PasswordValue, ""));
-                account.Port = SafeRegistry.ReadInt(Registry, PortValue, Pop3Protocol.DefaultPort);
-                account.Host = SafeRegistry.ReadString(Registry, ServerValue, "");
-                account.LeaveMessages = SafeRegistry.ReadBool(Registry, DoNotClean, false);
-                account.UseSsl = SafeRegistry.ReadBool(Registry, UseSslValue, false);
+                MailBox mailbox = new MailBox(Id);
+                mailbox.Disabled = SafeRegistry.ReadBool(Registry, DisabledValue, false);
+                mailbox.Login = Encryption.DecryptHex(SafeRegistry.ReadString(Registry, LoginValue, ""));
+                mailbox.Name = SafeRegistry.ReadString(Registry, NameValue, "");
+                mailbox.Password = Encryption.DecryptHex(SafeRegistry.ReadString(Registry, PasswordValue, ""));
+                mailbox.Port = SafeRegistry.ReadInt(Registry, PortValue, Pop3Protocol.DefaultPort);
+                mailbox.Host = SafeRegistry.ReadString(Registry, ServerValue, "");
+                mailbox.LeaveMessages = SafeRegistry.ReadBool(Registry, DoNotClean, false);
+                mailbox.UseSsl = SafeRegistry.ReadBool(Registry, UseSslValue, false);
                 string id = SafeRegistry.ReadString(Registry, ForwardToValue, "");
                 if (id != "")
                 {
@@ -44,15 +44,15 @@ namespace Alvono.Obretix
                         if (undelivId != "")
                         {
                             MailAccount undeliverableDest = MailAccountSetup.Load(new System.Guid(undelivId), RegistrySMTP.OpenSubKey(undelivId, false));
-                            account.Router = new TemplateRouter(dest, undeliverableDest);
+                            mailbox.Router = new TemplateRouter(dest, undeliverableDest);
                         }
                         else
-                            account.Router = new TemplateRouter(dest);
+                            mailbox.Router = new TemplateRouter(dest);
                     }
                     else
-                        account.Router = new MailBoxRouter(dest);
+                        mailbox.Router = new MailBoxRouter(dest);
                 }
-                return account;
+                return mailbox;
             }
             return null;
         }

@@ -90,8 +90,8 @@ namespace Alvono.Obretix
         public static void Clear(Guid mailboxId)
         {
             RegistryKey registry = Registry.LocalMachine.CreateSubKey(RegistryPath(mailboxId));
-            foreach (string visitor in registry.GetSubKeyNames())
-                registry.DeleteSubKeyTree(visitor);
+            foreach (string keyName in registry.GetSubKeyNames())
+                registry.DeleteSubKeyTree(keyName);
             registry.Close();
         }
 
@@ -104,9 +104,9 @@ namespace Alvono.Obretix
         {
             using (RegistryKey registry = Registry.LocalMachine.CreateSubKey(RegistryPath(mailboxId)))
             {
-                foreach (string visitor in registry.GetSubKeyNames())
-                    if (!existingMessageIds.ContainsKey(visitor))
-                        registry.DeleteSubKeyTree(visitor);
+                foreach (string keyName in registry.GetSubKeyNames())
+                    if (!existingMessageIds.ContainsKey(keyName))
+                        registry.DeleteSubKeyTree(keyName);
             }
         }
     }

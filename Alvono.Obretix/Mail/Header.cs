@@ -141,11 +141,11 @@ namespace Alvono.Obretix.Mail
 		public void Load(string Line)
 		{
 			string Name, Value;
-			string[] Rets = Line.Split(":".ToCharArray(), 2);
-			if (Rets.Length > 1)
+			string[] Parts = Line.Split(":".ToCharArray(), 2);
+			if (Parts.Length > 1)
 			{
-				Name = Rets[0].Trim().ToLower();
-				Value = Rets[1].Trim();
+				Name = Parts[0].Trim().ToLower();
+				Value = Parts[1].Trim();
 				switch (Name)
 				{
 					case MessageIdValue:
