@@ -141,8 +141,8 @@ namespace Alvono.Obretix {
 			RegistryKey registry = Registry.LocalMachine.CreateSubKey(key);
 			int count = SafeRegistry.ReadInt(registry, Activity.CountValue, 0) + 1;
 			registry.SetValue(Activity.CountValue, count);
-			int size = SafeRegistry.ReadInt(registry, Activity.SizeValue, 0) + (int)Size;
-			registry.SetValue(Activity.SizeValue, size);
+			long size = SafeRegistry.ReadLong(registry, Activity.SizeValue, 0) + Size;
+			registry.SetValue(Activity.SizeValue, size, RegistryValueKind.QWord);
 			registry.Close();
 		}
 

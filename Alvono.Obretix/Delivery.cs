@@ -67,8 +67,17 @@ namespace Alvono.Obretix
 				this.data.Seek(0L, SeekOrigin.Begin);
 				SmtpProtocol smtp = new SmtpProtocol(this.destination, TimeSpan.Zero);
 				smtp.ReportActivity += this.reportActivity;
-				smtp.Open();
-				this.statusMessage = smtp.Send(this.SmtpFrom, this.destination.Address, this.RouteInfo, this.data);
+				try
+				{
+					smtp.Open();
+					this.statusMessage = smtp.Send(this.SmtpFrom, this.destination.Address, this.RouteInfo, this.data);
+				}
+				catch
+				{
+					// drops the connection that a failed delivery leaves open
+					smtp.Dispose();
+					throw;
+				}
 				smtp.Close();
 				this.failed = false;
 			}

@@ -120,9 +120,9 @@ namespace Alvono.Obretix
 
         private void RestartService()
         {
-            this.controller.Stop();
             try
             {
+                this.controller.Stop();
                 this.controller.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMinutes(WaitTimeout));
                 this.controller.Start();
             }

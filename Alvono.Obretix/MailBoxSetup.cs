@@ -37,13 +37,17 @@ namespace Alvono.Obretix
                 string id = SafeRegistry.ReadString(Registry, ForwardToValue, "");
                 if (id != "")
                 {
-                    MailAccount dest = MailAccountSetup.Load(new System.Guid(id), RegistrySMTP.OpenSubKey(id, false));
+                    MailAccount dest;
+                    using (RegistryKey accountKey = RegistrySMTP.OpenSubKey(id, false))
+                        dest = MailAccountSetup.Load(new System.Guid(id), accountKey);
                     if (dest.IsDynamic)
                     {
                         string undelivId = SafeRegistry.ReadString(Registry, UndeliverablesToValue, "");
                         if (undelivId != "")
                         {
-                            MailAccount undeliverableDest = MailAccountSetup.Load(new System.Guid(undelivId), RegistrySMTP.OpenSubKey(undelivId, false));
+                            MailAccount undeliverableDest;
+                            using (RegistryKey accountKey = RegistrySMTP.OpenSubKey(undelivId, false))
+                                undeliverableDest = MailAccountSetup.Load(new System.Guid(undelivId), accountKey);
                             mailbox.Router = new TemplateRouter(dest, undeliverableDest);
                         }
                         else

@@ -33,8 +33,8 @@ namespace Alvono.Obretix
             {
                 if (this.uniqueId == null)
                     return false;
-                RegistryKey registry = this.OpenRegistry(false);
-                return SafeRegistry.ReadBool(registry, string.Empty, false);
+                using (RegistryKey registry = this.OpenRegistry(false))
+                    return SafeRegistry.ReadBool(registry, string.Empty, false);
             }
             set
             {
@@ -56,8 +56,8 @@ namespace Alvono.Obretix
             {
                 if (this.uniqueId == null)
                     return false;
-                RegistryKey registry = this.OpenRegistry(false);
-                return SafeRegistry.ReadBool(registry, address, false);
+                using (RegistryKey registry = this.OpenRegistry(false))
+                    return SafeRegistry.ReadBool(registry, address, false);
             }
             set
             {

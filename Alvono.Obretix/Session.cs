@@ -71,7 +71,7 @@ namespace Alvono.Obretix
         public void Terminate()
         {
             this.stopRequested = true;
-            if (!this.thread.Join(5000))
+            if (this.thread.IsAlive && !this.thread.Join(5000))
                 this.thread.Abort();
         }
 
@@ -246,17 +246,20 @@ namespace Alvono.Obretix
 
         private TemporaryFile Download(Pop3Protocol pop3, int messageNumber)
         {
+            TemporaryFile file = null;
             try
             {
                 Activity.ReportAction(this.mailbox.Id, string.Format("downloading message {0} of {1}",
                     messageNumber + 1, this.total.Count));
-                TemporaryFile file = new TemporaryFile();
+                file = new TemporaryFile();
                 pop3.SaveMessage(messageNumber, file.Stream);
                 file.Close();
                 return file;
             }
             catch (Exception error)
             {
+                if (file != null)
+                    file.CleanUp();
                 throw new ApplicationException(
                     string.Format("Can not download message #{0} from {1}.",
                     messageNumber + 1, this.mailbox.Name),
@@ -289,52 +292,58 @@ namespace Alvono.Obretix
             if (!records.IsCompleted)
             {
                 TemporaryFile file = Download(pop3, messageNumber);
-                file.Open();
-                Header header = new Header(messageId, file.Stream);
-                Delivery[] deliveries = this.mailbox.GetDeliveries(header, file.Stream, new EventHandler(this.protocol_ReportActivity));
-                bool deliveryCompleted = true;
-                StringBuilder deliveryReport = new StringBuilder();
-                foreach (Delivery delivery in deliveries)
+                try
                 {
-                    if (!records[delivery.Address])
+                    file.Open();
+                    Header header = new Header(messageId, file.Stream);
+                    Delivery[] deliveries = this.mailbox.GetDeliveries(header, file.Stream, new EventHandler(this.protocol_ReportActivity));
+                    bool deliveryCompleted = true;
+                    StringBuilder deliveryReport = new StringBuilder();
+                    foreach (Delivery delivery in deliveries)
                     {
-                        delivery.Process();
-                        deliveryReport.Append(delivery.ToString() + "\n");
-                        if (delivery.Failed)
-                            deliveryCompleted = false;
+                        if (!records[delivery.Address])
+                        {
+                            delivery.Process();
+                            deliveryReport.Append(delivery.ToString() + "\n");
+                            if (delivery.Failed)
+                                deliveryCompleted = false;
+                            else
+                                records[delivery.Address] = true;
+                        }
                         else
-                            records[delivery.Address] = true;
+                            deliveryReport.AppendFormat("{0}:\nAlready delivered. Skipping.\n", delivery.Address);
                     }
-                    else
-                        deliveryReport.AppendFormat("{0}:\nAlready delivered. Skipping.\n", delivery.Address);
-                }
-                records.IsCompleted = deliveryCompleted;
-                if (deliveryCompleted && !this.mailbox.LeaveMessages)
-                {
-                    Delete(pop3, messageNumber);
-                    messageIdResult = null;
-                }
+                    records.IsCompleted = deliveryCompleted;
+                    if (deliveryCompleted && !this.mailbox.LeaveMessages)
+                    {
+                        Delete(pop3, messageNumber);
+                        messageIdResult = null;
+                    }
 
-                Log.Report(Service.ApplicationCode,
-                    string.Format("Report for message {0} of {1} from {2}.\n\n" +
-                    "Delivery report:\n" +
-                    "Status: {3}\n" +
-                    "{4}\n" +
-                    "Message details:\n" +
-                    "Id: {5} ({6})\n" +
-                    "Size: {7}\n" +
-                    "Subject: {8}\n" +
-                    "From: {9}\n" +
-                    "To: {10}\n" +
-                    "Cc: {11}",
-                    messageNumber + 1, this.total.Count, this.mailbox.Name,
-                    deliveryCompleted ? "Completed" : "Not completed",
-                    deliveryReport,
-                    header.MessageId, messageId,
-                    file.Stream.Length,
-                    header.Subject, header.From, header.To, header.Cc),
-                    deliveryCompleted ? System.Diagnostics.EventLogEntryType.SuccessAudit : System.Diagnostics.EventLogEntryType.FailureAudit);
-                file.CleanUp();
+                    Log.Report(Service.ApplicationCode,
+                        string.Format("Report for message {0} of {1} from {2}.\n\n" +
+                        "Delivery report:\n" +
+                        "Status: {3}\n" +
+                        "{4}\n" +
+                        "Message details:\n" +
+                        "Id: {5} ({6})\n" +
+                        "Size: {7}\n" +
+                        "Subject: {8}\n" +
+                        "From: {9}\n" +
+                        "To: {10}\n" +
+                        "Cc: {11}",
+                        messageNumber + 1, this.total.Count, this.mailbox.Name,
+                        deliveryCompleted ? "Completed" : "Not completed",
+                        deliveryReport,
+                        header.MessageId, messageId,
+                        file.Stream.Length,
+                        header.Subject, header.From, header.To, header.Cc),
+                        deliveryCompleted ? System.Diagnostics.EventLogEntryType.SuccessAudit : System.Diagnostics.EventLogEntryType.FailureAudit);
+                }
+                finally
+                {
+                    file.CleanUp();
+                }
             }
             else if (!this.mailbox.LeaveMessages)
             {

@@ -140,16 +140,16 @@ namespace Alvono.Obretix {
 			pop3CommandDelay = TimeSpan.FromMilliseconds(SafeRegistry.ReadInt(registry, Pop3CommandDelayValue, 0));
 			nextMessageDelay = TimeSpan.FromMilliseconds(SafeRegistry.ReadInt(registry, NextMessageDelayValue, 0));
 			if (registry != null) {
-				RegistryKey smtp = registry.OpenSubKey(SMTPKey, false);
-				RegistryKey pop3 = registry.OpenSubKey(POP3Key, false);
+				using (RegistryKey smtp = registry.OpenSubKey(SMTPKey, false))
+				using (RegistryKey pop3 = registry.OpenSubKey(POP3Key, false))
 				if ((smtp != null) && (pop3 != null)) {
 					foreach (string keyName in pop3.GetSubKeyNames()) {
-						MailBox mailbox = MailBoxSetup.Load(new Guid(keyName), pop3.OpenSubKey(keyName, false), smtp);
+						MailBox mailbox;
+						using (RegistryKey mailboxKey = pop3.OpenSubKey(keyName, false))
+							mailbox = MailBoxSetup.Load(new Guid(keyName), mailboxKey, smtp);
 						if (mailbox != null)
 							MailBoxes.Add(mailbox.Id, mailbox);
 					}
-					pop3.Close();
-					smtp.Close();
 				}
 				registry.Close();
 			}

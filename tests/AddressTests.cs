@@ -26,8 +26,8 @@ namespace Obretix.Tests
         [Fact]
         public void AddressList_SplitsOutsideQuotesAndOpensGroups()
         {
-            var list = new AddressList("\"Roe, Jane\" <jane@example.com>, Team: ann@corp.example, bob@corp.example;");
-            Assert.Equal(new[] { "jane@example.com", "ann@corp.example", "bob@corp.example" },
+            var list = new AddressList("\"Roe, Jane\" <jane@example.com>, Team: ann@corp.example, bob@corp.example;, carl@other.example");
+            Assert.Equal(new[] { "jane@example.com", "ann@corp.example", "bob@corp.example", "", "carl@other.example" },
                 ((IAddress)list).GetRecipients().Cast<Address>().Select(address => address.Value));
             Assert.Equal("Roe, Jane", list.First().Display);
             var escaped = new AddressList("Roe\\, Jane <jane@example.com>, bob@example.org");
@@ -41,7 +41,7 @@ namespace Obretix.Tests
             var encoder = new QuotedPrintableEncoder();
             byte[] bytes = new byte[encoder.GetByteCount(text, 0, text.Length, true)];
             encoder.GetBytes(text, 0, text.Length, bytes, 0, true);
-            Assert.Equal("a=3d=e9?", Encoding.ASCII.GetString(bytes));
+            Assert.Equal("a=3D=E9?", Encoding.ASCII.GetString(bytes));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Alvono.Obretix;
 using Microsoft.Win32;
@@ -122,6 +123,39 @@ namespace Obretix.Tests
                 Assert.True(System.Threading.SpinWait.SpinUntil(() => pop3Server.Connections == 0, 5000), "the failed session keeps its connection");
                 Assert.Contains(EventLogMessages(), text => text.StartsWith("Error: Can not connect to Test box.") && text.Contains("-ERR invalid login"));
             }
+        }
+
+        [Fact]
+        public void Session_RemovesTheTemporaryFileOfAMessageItCouldNotTransfer()
+        {
+            var pop3 = new Pop3Script();
+            pop3.Messages.Add("From: jane@example.com\r\n\r\nKept");
+            bool retrieve = false;
+            using (var pop3Server = new ScriptServer("+OK ready", line => line.StartsWith("RETR") && !retrieve ? "-ERR busy" : pop3.Reply(line)))
+            {
+                var account = new MailAccount("Office", "127.0.0.1", 1, false, "office@example.net");
+                MailBox mailbox = NewMailBox(pop3Server.Port, new MailBoxRouter(account));
+                string[] before = Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp");
+
+                new Session(mailbox).Execute();
+                Assert.Equal("idle; failed with Can not download message #1 from Test box.", Phase(mailbox));
+                Assert.Empty(Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp").Except(before));
+                retrieve = true;
+                new Session(NewMailBox(pop3Server.Port, null)).Execute();
+                Assert.Empty(Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp").Except(before));
+                Assert.Contains("RETR 1", pop3Server.Lines);
+                Assert.Empty(pop3.Deleted);
+            }
+        }
+
+        [Fact]
+        public void Activity_AddsMessageSizesBeyondTwoGigabytes()
+        {
+            Guid id = Guid.NewGuid();
+            Activity.ReportMessage(id, 1500000000L);
+            Activity.ReportMessage(id, 1500000000L);
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Path.Combine(Activity.ActivityKeyPath(id), "Success")))
+                Assert.Equal(3000000000L, key.GetValue("Size"));
         }
     }
 }

@@ -74,16 +74,42 @@ namespace Obretix.Tests
         }
 
         [Fact]
-        public void SmtpProtocol_StuffsLinesThatBeginWithADot()
+        public void Smtp_ReadsRepliesWhoseLastLineIsABareCode()
         {
             var script = new SmtpScript();
-            using (var server = new ScriptServer("220 ready", script.Reply))
+            using (var server = new ScriptServer("220 ready", line =>
+            {
+                string answer = script.Reply(line);
+                return answer != null && answer.StartsWith("250") ? answer.Replace("250 ", "250-") + "\r\n250" : answer;
+            }))
+            {
+                SmtpProtocol smtp = OpenSmtp(script, server, "smtp-secret");
+                Assert.Equal("queued", smtp.Send("jane@example.com", "office@example.net", new string[0], new MemoryStream(Encoding.ASCII.GetBytes("body\r\n"))));
+                smtp.Close();
+                Assert.Equal("body\r\n", script.Data[0]);
+            }
+        }
+
+        [Fact]
+        public void SmtpProtocol_SendsDotStuffedMessagesAndReadsEveryReplyLine()
+        {
+            var script = new SmtpScript();
+            string helo = "250";
+            using (var server = new ScriptServer("220-welcome\r\n220 ready", line => line.StartsWith("HELO") ? helo : script.Reply(line)))
             {
                 var smtp = new Alvono.Obretix.Mail.SMTPProtocol("127.0.0.1", server.Port);
                 smtp.Login();
                 smtp.Send(null, "jane@example.com", "office@example.net", null, new MemoryStream(Encoding.ASCII.GetBytes("Subject: x\r\n\r\n.\r\n.dot\r\n")));
+                smtp.Send(null, "jane@example.com", "office@example.net", null, new MemoryStream(Encoding.ASCII.GetBytes("Subject: y\r\n\r\nno line break")));
+                script.RejectRcpt = to => true;
+                Assert.Throws<Alvono.Obretix.Mail.SMTPProtocolException>(() => smtp.Send(null, "jane@example.com", "nobody@example.net", null, new MemoryStream()));
                 smtp.Logout();
                 Assert.EndsWith("\r\n\r\n.\r\n.dot\r\n", script.Data[0]);
+                Assert.EndsWith("\r\n\r\nno line break\r\n", script.Data[1]);
+
+                helo = "501 rejected";
+                Assert.Throws<Alvono.Obretix.Mail.SMTPProtocolException>(() => new Alvono.Obretix.Mail.SMTPProtocol("127.0.0.1", server.Port).Login());
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => server.Connections == 0, 5000), "the rejected login keeps its connection");
             }
         }
 

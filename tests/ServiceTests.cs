@@ -37,5 +37,11 @@ namespace Obretix.Tests
                 Assert.Contains("Error: Unlicensed copy of " + Service.VersionCode + ". Please activate the product", string.Join("\n", MailTransferTests.EventLogMessages()));
             }
         }
+
+        [Fact]
+        public void Session_StoppedBeforeItsThreadStartsEndsWithoutError()
+        {
+            new Session(new MailBox("Box", "127.0.0.1", 1, false, "user", "secret")).Terminate();
+        }
     }
 }

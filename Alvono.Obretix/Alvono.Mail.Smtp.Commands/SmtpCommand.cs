@@ -39,7 +39,7 @@ namespace Alvono.Mail.Smtp.Commands
 		{
 			get
 			{
-				return (this.Response.Length == 0 || this.Response[this.Response.Length - 1].Substring(ResponseCodeLength, 1) == "-");
+				return (this.Response.Length == 0 || this.Response[this.Response.Length - 1].PadRight(ResponseCodeLength + 1).Substring(ResponseCodeLength, 1) == "-");
 			}
 		}
 

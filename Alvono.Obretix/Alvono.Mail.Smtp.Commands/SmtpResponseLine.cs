@@ -52,7 +52,7 @@ namespace Alvono.Mail.Smtp.Commands
 		{
 			this.value = value;
 			this.code = int.Parse(value.Substring(0, CodeLength));
-			this.text = value.Substring(CodeLength + 1).Trim();
+			this.text = value.Length > CodeLength ? value.Substring(CodeLength + 1).Trim() : string.Empty;
 			this.fields = this.text.Split(new char[] { ' ' });
 		}
 	}

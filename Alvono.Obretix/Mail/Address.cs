@@ -229,6 +229,7 @@ namespace Alvono.Obretix.Mail {
 								else
 									base.Add(new Address(buffer.ToString()));
 								buffer.Length = 0;
+								inGroup = false;
 							}
 							else
 								buffer.Append(ch);

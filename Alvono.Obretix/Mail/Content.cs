@@ -42,9 +42,8 @@ namespace Alvono.Obretix.Mail {
 		}
 
 		public void Load(string fileName) {
-			FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-			Load(stream);
-			stream.Close();
+			using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+				Load(stream);
 		}
 
 		public void Load(Stream stream) {

@@ -45,7 +45,7 @@ namespace Alvono.Obretix.Mail
 				if (NeedsEncoding(Code))
 				{
 					Bytes.Length = 0;
-					Bytes.AppendFormat("={0}", System.Convert.ToString(Code, 16));
+					Bytes.AppendFormat("={0:X2}", Code);
 					for (int j = 0; j < Bytes.Length; j++)
 					{
 						bytes[ByteIndex] = System.Convert.ToByte(Bytes[j]);

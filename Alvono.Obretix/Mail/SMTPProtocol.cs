@@ -36,7 +36,7 @@ namespace Alvono.Obretix.Mail
 			}
 
 			positive = Code / 100 < 4;
-			message = Text.Substring(4);
+			message = Text.Length > 3 ? Text.Substring(4) : "";
 		}
 	}
 
@@ -66,7 +66,10 @@ namespace Alvono.Obretix.Mail
 			base.Login();
 			SendCommand(String.Format("HELO {0}", System.Net.Dns.GetHostName()));
 			if (!Status.Positive)
+			{
+				base.Logout();
 				throw new SMTPProtocolException(Status.Message);
+			}
 			loggedIn = true;
 		}
 
@@ -131,6 +134,9 @@ namespace Alvono.Obretix.Mail
 					LineStart = Buffer[i] == '\n';
 				}
 			} while (Offset > 0);
+			// the terminating dot must stand on a line of its own
+			if (!LineStart)
+				Destination.Write("\r\n");
 			Destination.Flush();
 			SendCommand(".");
 			if (!Status.Positive)

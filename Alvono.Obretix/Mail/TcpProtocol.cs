@@ -228,7 +228,11 @@ namespace Alvono.Obretix.Mail
 				Thread.Sleep(100);
 			if (EOF())
 				throw new TcpProtocolException("Waiting for server response timed out.");
-			return Response();
+			string Result = Response();
+			// a reply of several lines ends with the line whose code is not followed by '-'
+			while (Result.Length > 3 && Result[3] == '-')
+				Result = Read();
+			return Result;
 		}
 
 		public void Write(string Text)
