@@ -1001,6 +1001,7 @@ namespace Alvono.Obretix.AdministrationApplication
       timeHeader.Width = -1;
       eventHeader.Width = -2;
       eventList.EndUpdate();
+      log.Close();
 
       Cursor.Current = Cursors.Default;
     }
@@ -1050,11 +1051,12 @@ namespace Alvono.Obretix.AdministrationApplication
 
     private void EnterLicenseKey()
     {
-      LicenseWizard wizard = new LicenseWizard(hostName);
-
-      if (wizard.ShowDialog() == DialogResult.OK)
+      using (LicenseWizard wizard = new LicenseWizard(hostName))
       {
-        UpdateLicenseDetails();
+        if (wizard.ShowDialog() == DialogResult.OK)
+        {
+          UpdateLicenseDetails();
+        }
       }
     }
 

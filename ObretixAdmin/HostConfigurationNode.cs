@@ -130,7 +130,11 @@ namespace Alvono.Obretix.AdministrationApplication
 			}
 			catch
 			{
-				isControllerResponding = false;
+				if (isControllerResponding)
+				{
+					isControllerResponding = false;
+					OnRefresh();
+				}
 			}
 		}
 
@@ -206,12 +210,13 @@ namespace Alvono.Obretix.AdministrationApplication
 		/// </summary>
 		private void AddMailbox_Select(object sender, System.EventArgs e)
 		{
-			AddMailboxWizard form = new AddMailboxWizard(setup);
-
-			if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+			using (AddMailboxWizard form = new AddMailboxWizard(setup))
 			{
-				LoadMailboxes();
-				OnChange();
+				if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+				{
+					LoadMailboxes();
+					OnChange();
+				}
 			}
 		}
 
@@ -221,9 +226,8 @@ namespace Alvono.Obretix.AdministrationApplication
 		/// </summary>
 		private void Properties_Select(object sender, System.EventArgs e)
 		{
-			HostConfigurationDialog form = new HostConfigurationDialog(hostName, setup);
-
-			form.ShowDialog();
+			using (HostConfigurationDialog form = new HostConfigurationDialog(hostName, setup))
+				form.ShowDialog();
 		}
 
 

@@ -660,9 +660,8 @@ namespace Alvono.Obretix.AdministrationApplication
             // Load License Agreement text
             try
             {
-                System.IO.StreamReader textReader = new System.IO.StreamReader(Help.LicenseFileName);
-                licenseAgreement.Text = textReader.ReadToEnd();
-                textReader.Close();
+                using (System.IO.StreamReader textReader = new System.IO.StreamReader(Help.LicenseFileName))
+                    licenseAgreement.Text = textReader.ReadToEnd();
             }
             catch (Exception ex)
             {

@@ -1097,6 +1097,7 @@ namespace Alvono.Obretix.AdministrationApplication
 
 		private void pop3UseSsl_CheckedChanged(object sender, System.EventArgs e)
 		{
+			IsChanged = true;
 			if (pop3UseSsl.Checked)  {
 				if (incomingPort.Value == Pop3Protocol.DefaultPort)
 					incomingPort.Value = Pop3Protocol.DefaultSecurePort;
@@ -1109,6 +1110,7 @@ namespace Alvono.Obretix.AdministrationApplication
 
 		private void smtpUseSsl_CheckedChanged(object sender, System.EventArgs e)
 		{
+			IsChanged = true;
 			if (smtpUseSsl.Checked)  {
 				if (outgoingPort.Value == SmtpProtocol.DefaultPort)
 					outgoingPort.Value = SmtpProtocol.DefaultSecurePort;

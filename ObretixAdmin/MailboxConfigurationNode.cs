@@ -69,16 +69,18 @@ namespace Alvono.Obretix.AdministrationApplication
 
 		private void Properties_Select(object sender, System.EventArgs e)
 		{
-            MailboxConfigurationDialog dialog = new MailboxConfigurationDialog(this.setup, this.mailbox);
-            if(dialog.ShowDialog() == DialogResult.OK)
+            using (MailboxConfigurationDialog dialog = new MailboxConfigurationDialog(this.setup, this.mailbox))
             {
-                // takes the details of the changed settings from a node built anew
-                using (MailboxConfigurationNode changed = new MailboxConfigurationNode(this.parent, this.setup, this.mailbox))
+                if(dialog.ShowDialog() == DialogResult.OK)
                 {
-                    this.activity = changed.activity;
-                    this.details = changed.details;
+                    // takes the details of the changed settings from a node built anew
+                    using (MailboxConfigurationNode changed = new MailboxConfigurationNode(this.parent, this.setup, this.mailbox))
+                    {
+                        this.activity = changed.activity;
+                        this.details = changed.details;
+                    }
+                    this.OnRefresh();
                 }
-                this.OnRefresh();
             }
 		}
 

@@ -77,8 +77,10 @@ namespace Obretix.Tests
             using (AdministrationForm form = GuiTests.OpenMainWindow())
             {
                 TreeNode node = GuiTests.HostNode(form).Nodes[0];
+                Form shown = null;
                 Ui.Run(() => GuiTests.Task(form, node, "&Properties").PerformClick(), dialog =>
                 {
+                    shown = dialog;
                     Assert.Equal("Mailbox Properties: Sales", dialog.Text);
                     Assert.Equal("********", Ui.Get<TextBox>(dialog, "incomingPassword").Text);
                     Ui.Get<RadioButton>(dialog, "staticAddressingOption").Checked = true;
@@ -96,10 +98,15 @@ namespace Obretix.Tests
                     Assert.Equal("secret", applied.Password);
                     MailAccount account = ((MailBoxRouter)applied.Router).Account;
                     Assert.Equal(new object[] { "sales@example.com", 465, true, "relay-secret" }, new object[] { account.Address, account.Port, account.UseSsl, account.Password });
+                    Ui.Get<NumericUpDown>(dialog, "incomingPort").Value = 1110;
+                    Ui.Click(dialog, "applyButton");
+                    Ui.Get<CheckBox>(dialog, "pop3UseSsl").Checked = true;
+                    Assert.True(Ui.Get<Button>(dialog, "applyButton").Enabled);
                     Ui.Get<Control>(dialog, "mailboxName").Text = "Sales desk";
                     Ui.Get<TextBox>(dialog, "incomingPassword").Text = "retyped";
                     Ui.Click(dialog, "okButton");
                 });
+                Assert.True(shown.IsDisposed);
                 Assert.Equal("Sales desk", node.Text);
                 Assert.Contains("Send By=smtp://smtp.corp.example:465", GuiTests.Details(form));
                 Assert.Equal(new[] { "Sales desk", "retyped" }, new[] { Saved(mailbox).Name, Saved(mailbox).Password });
@@ -118,8 +125,10 @@ namespace Obretix.Tests
             {
                 using (AdministrationForm form = GuiTests.OpenMainWindow())
                 {
+                    var shown = new System.Collections.Generic.List<Form>();
                     Ui.Run(() => GuiTests.Task(form, GuiTests.HostNode(form), "&Properties").PerformClick(), dialog =>
                     {
+                        shown.Add(dialog);
                         Assert.Equal("Mail Transfer Host: My Computer", dialog.Text);
                         Assert.False(Ui.Get<Button>(dialog, "startButton").Enabled || Ui.Get<Button>(dialog, "stopButton").Enabled || Ui.Get<Button>(dialog, "restartButton").Enabled);
                         Ui.Get<NumericUpDown>(dialog, "transferInterval").Value = 9;
@@ -148,9 +157,11 @@ namespace Obretix.Tests
                         Ui.Click(dialog, "okButton");
                     }, wizard =>
                     {
+                        shown.Add(wizard);
                         Assert.IsType<LicenseWizard>(wizard);
                         wizard.DialogResult = DialogResult.Cancel;
                     });
+                    Assert.True(shown.TrueForAll(dialog => dialog.IsDisposed));
                 }
             }
             finally

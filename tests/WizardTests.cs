@@ -46,8 +46,10 @@ namespace Obretix.Tests
             using (AdministrationForm form = GuiTests.OpenMainWindow())
             {
                 TreeNode host = GuiTests.HostNode(form);
+                Form shown = null;
                 Ui.Run(() => GuiTests.Task(form, host, "&Add Mailbox...").PerformClick(), wizard =>
                 {
+                    shown = wizard;
                     Ui.Get<WizardWelcomePage>(wizard, "wizardWelcomePage").DontShow = true;
                     GuiTests.Next(wizard);
                     GuiTests.Next(wizard);
@@ -83,6 +85,7 @@ namespace Obretix.Tests
                     Assert.Equal(9, GuiTests.PageIndex(wizard));
                     GuiTests.Next(wizard);
                 });
+                Assert.True(shown.IsDisposed);
                 Assert.Equal(new[] { "Sales", "Support" }, host.Nodes.Cast<TreeNode>().Select(node => node.Text));
             }
             MailBox saved = new Setup().MailBoxes.Values.Cast<MailBox>().Single(mailbox => mailbox.Name == "Support");
